@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ParticleManager : MonoBehaviour {
+    public ParticleEmitter Particule;
+    public float startTime;
+
+    void Start() {
+        Particule.Simulate(startTime);
+    }
+}
