@@ -635,7 +635,7 @@ public class SwfLevelSelector {
 			// REPAIR
 			int curLevel = PlayerPrefs.GetInt( "Repairs_" + CurrentBuilding.BuildingID );
 			int curCoin = PlayerPrefs.GetInt( "CoinRemaining" );
-			if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin == CurrentBuilding.UpgradeCost ) {
+			if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin < CurrentBuilding.UpgradeCost ) {
 				frame = "Locked";
 			}
 			target.gotoAndStop( frame + "Down" );
@@ -671,7 +671,7 @@ public class SwfLevelSelector {
 			int curLevel = PlayerPrefs.GetInt( "Repairs_" + CurrentBuilding.BuildingID );
 			int curCoin = PlayerPrefs.GetInt( "CoinRemaining" );
 
-			if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin == CurrentBuilding.UpgradeCost ) {
+			if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin < CurrentBuilding.UpgradeCost ) {
 				frame = "Locked";
 			}
 
@@ -718,7 +718,7 @@ public class SwfLevelSelector {
 
 		int curLevel = PlayerPrefs.GetInt( "Repairs_" + CurrentBuilding.BuildingID );
 		int curCoin = PlayerPrefs.GetInt( "CoinRemaining" );
-		if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin == CurrentBuilding.UpgradeCost ) {
+		if( curLevel >= CurrentBuilding.NbOfUpgrades || curCoin < CurrentBuilding.UpgradeCost ) {
 			frame = "Locked";
 		}
 
