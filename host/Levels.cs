@@ -39,6 +39,7 @@ public static class Levels
 		still.spfx = spfx;
 		still.animation = still.gameObject.AddComponent<EnemyStatic_AnimationManager>();
 		still.animation.enemyAnimation = still.GetComponent<Animation>();
+		still.animation.enemyAnimation.AddClip("Idle2", 4); // the nap: the light shrinks, then zzz (EnemyStatic.Rest, 2.5 s in)
 
 		EnemyPatrol patrol = Enemy<EnemyPatrol>("EnemyPatrol", level, Layout.EnemyPatrol, PatrolClips, false);
 		patrol.spfx = spfx;
@@ -63,7 +64,7 @@ public static class Levels
 		shark.waypoints = Waypoints(level, "Shark", Layout.EnemyShark, Layout.EnemySharkEnd);
 		shark.speed = 1;
 		shark.waitTimeMiddle = 1;
-		shark.waitTimeEnd = 2;
+		shark.waitTimeEnd = 8; // rests at the ends: dims its light, lights it again at 6 s, turns round at 7.9 s
 		shark.distanceFromCheckpt = 0.5f;
 		shark.VulnerableAtEdges = true;
 		shark.gameObject.AddComponent<Rigidbody>().useGravity = false;

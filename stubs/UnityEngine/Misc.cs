@@ -252,11 +252,13 @@ namespace UnityEngine
 		}
 	}
 
-	// The project ships no assets: Load gives a blank placeholder, an inactive object named after the path's last
-	// part, kept across loads, with a component of the asked type when that type is a Component.
+	// The project ships no assets: Load gives a blank placeholder, an object named after the path's last part
+	// under an inactive root kept across loads (so Find ignores it and its copies are active, as a prefab's are),
+	// with a component of the asked type when that type is a Component.
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		static GameObject root;
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -271,9 +273,14 @@ namespace UnityEngine
 			{
 				return null;
 			}
+			if (!root)
+			{
+				root = new GameObject("Resources");
+				root.SetActive(false);
+				Object.DontDestroyOnLoad(root);
+			}
 			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-			go.SetActive(false);
-			Object.DontDestroyOnLoad(go);
+			go.transform.parent = root.transform;
 			Object result = go;
 			if (systemTypeInstance == typeof(Transform))
 			{
