@@ -42,12 +42,15 @@ public static class Layout
 	public static readonly Vector3 SpikesSize = new Vector3(1, 3, 4);
 
 	// A bamboo pole hanging from the ceiling; its lantern swings round the pole's end (LanternPivot),
-	// the light LightBelow under it.
+	// the light LightBelow under it; pole and lantern go back and forth along LanternTravel, one way in LanternTravelTime
+	// seconds (a MovingObject on their parent "Lantern").
 	public static readonly Vector3 Pole = new Vector3(9, 18, 0);
 	public static readonly Vector3 PoleSize = new Vector3(0.3f, 4, 4);
 	public static readonly Vector3 LanternPivot = new Vector3(9, 16, 0);
 	public const float LanternBelow = 0.5f, LanternRadius = 0.5f, LightBelow = 2.5f, LanternLightRadius = 1.5f;
 	public const float LanternRotateSpeed = 0.05f;
+	public static readonly Vector3 LanternTravel = new Vector3(2, 0, 0);
+	public const float LanternTravelTime = 2;
 
 	// A platform in the middle whose spikes come out after the ninja lands on it (SpikeTrapWall).
 	public static readonly Vector3 TrapWall = new Vector3(0, 12, 0);

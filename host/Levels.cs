@@ -48,7 +48,7 @@ public static class Levels
 		patrol.waypoints = Waypoints(level, "Patrol", Layout.EnemyPatrol, Layout.EnemyPatrolEnd);
 		patrol.speed = 1;
 		patrol.waitTimeMiddle = 1;
-		patrol.waitTimeEnd = 2;
+		patrol.waitTimeEnd = 8; // turns round at the ends after 7 s
 		patrol.gameObject.AddComponent<Rigidbody>().useGravity = false;
 
 		EnemyTurningScared turning = Enemy<EnemyTurningScared>("EnemyTurningScared", level, Layout.EnemyTurning, TurningClips, false);
@@ -230,10 +230,13 @@ public static class Levels
 	}
 
 	// A bamboo pole (tag Poteau) hanging from the ceiling, the lantern (tag Poteau) swinging under its end with
-	// LightManager, and the lantern's light (tag SpikeWall) that kills.
+	// LightManager, and the lantern's light (tag SpikeWall) that kills; all going back and forth (MovingObject).
 	static void Lantern(GameObject level)
 	{
 		GameObject lantern = Scenes.Make("Lantern", level, Layout.Pole);
+		MovingObject moving = lantern.AddComponent<MovingObject>();
+		moving.Travel = Layout.LanternTravel;
+		moving.Duration = Layout.LanternTravelTime;
 		GameObject pole = Box("Poteau", lantern, Layout.Pole, Layout.PoleSize, "Poteau");
 		GameObject swing = Scenes.Make("LanternAndLight", lantern, Layout.LanternPivot);
 		LightManager manager = swing.AddComponent<LightManager>();

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -187,8 +188,9 @@ public class LevelTests
 			string cut = Dash(play, Layout.MaxX, GameObject.Find("Pivot").transform.position.y, 5) + Run(play, "objects");
 			Has(cut, "sound: Game_CutBamboo");
 			Assert.DoesNotContain("LanternAndLight/Light at", cut);
-			string lantern = Level + "Lantern/LanternAndLight/LanternAndLight";
-			Assert.True(At(Run(play, "frames 30", "objects"), lantern).y < At(cut, lantern).y - 3);
+			string lantern = Level + "Lantern/LanternAndLight/LanternAndLight", later = Run(play, "frames 30", "objects");
+			Assert.True(At(later, lantern).y < At(cut, lantern).y - 3);
+			Assert.Equal(At(cut, Level + "Lantern"), At(later, Level + "Lantern"));
 		}
 	}
 
@@ -216,15 +218,19 @@ public class LevelTests
 		using (Play play = Open())
 		{
 			string patrol = Level + "EnemyPatrol", shark = Level + "EnemyPatrolShark", turning = Level + "EnemyTurningScared" + Halo;
+			Func<string, string, double> ahead = (objects, enemy) => Math.Round(At(objects, enemy + Halo).x - At(objects, enemy).x, 1);
 			string walking = Run(play, "frames 30", "objects"), atEnd = Run(play, "frames 45", "objects");
-			string back = Run(play, "frames 75", "objects");
-			Assert.True(At(walking, patrol).x < At(atEnd, patrol).x && At(back, patrol).x < At(atEnd, patrol).x);
-			Assert.Equal(0.2f, At(back, shark + Halo).x - At(back, shark).x, 1);
+			string resting = Run(play, "frames 75", "objects");
+			Assert.True(At(walking, patrol).x < At(atEnd, patrol).x && ahead(resting, patrol) == Layout.LightAhead);
+			Assert.Equal(0.2, ahead(resting, shark));
 			Assert.Equal(new Vector3(4, 1, 0), At(walking, turning));
 			string turned = Run(play, "frames 135", "objects");
 			Assert.Equal(new Vector3(0, 1, 0), At(turned, turning));
-			Assert.Equal(Layout.LightAhead, At(turned, shark + Halo).x - At(turned, shark).x, 1);
+			Assert.Equal(Layout.LightAhead, ahead(turned, shark));
+			Assert.Equal(At(atEnd, patrol), At(turned, patrol));
+			Assert.Equal(-Layout.LightAhead, ahead(turned, patrol));
 			string asleep = Run(play, "frames 210", "objects");
+			Assert.True(At(asleep, patrol).x < At(atEnd, patrol).x - 1 && ahead(asleep, patrol) == -Layout.LightAhead);
 			Has(asleep, "EnemyStatic/zzz(Clone)");
 			Assert.True(At(asleep, Level + "EnemyStatic" + Halo).x < Layout.EnemyStatic.x + 0.5f);
 			string awake = Run(play, "frames 60", "objects");
@@ -250,10 +256,10 @@ public class LevelTests
 			string still = far + Dash(play, Layout.Ninja.x + 1, Layout.Ninja.y + 1, 10) + Run(play, "objects");
 			Assert.DoesNotContain("sound: Jump", still);
 			Assert.Equal(Layout.Ninja, At(still, Ninja));
-			Run(play, "frames 250");
+			Run(play, "frames 260");
 			Has(Aim(play, Layout.MaxX, Layout.EnemyStatic.y), " red\n");
 			string caught = Release(play, Layout.MaxX, Layout.EnemyStatic.y, 60);
-			Assert.Equal(2, Count(caught, "sound: Kill\n"));
+			Assert.Equal(1, Count(caught, "sound: Kill\n"));
 			Has(caught, "sound: Cat");
 		}
 	}
@@ -301,7 +307,8 @@ public class LevelTests
 		using (Play play = Open())
 		{
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
-			Has(Run(play, "frames 470", "objects"), "zzz(Clone)");
+			// its third nap: the patrol rests at its far end, its light off the dash's path
+			Has(Run(play, "frames 1385", "objects"), "zzz(Clone)");
 			string napping = Dash(play, StaticLight.x, Layout.MinY, 10) + Run(play, "objects");
 			Assert.Equal(StaticLight.x, At(napping, Ninja).x, 1);
 			Assert.DoesNotContain("sound: Cat", napping);

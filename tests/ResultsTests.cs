@@ -334,10 +334,11 @@ public class ResultsTests
 				Assert.InRange(seen.y, 0, Screen.height);
 			}
 			Transform light = GameObject.Find("Light").transform;
-			Vector3 was = light.position;
+			Vector3 was = light.position - light.parent.position;
 			Assert.DoesNotContain("Camera/WhiteFlash", Run(play, "frames 60", "objects"));
-			Assert.True((light.position - was).magnitude > 0.5f);
-			Assert.Equal(Layout.LightBelow, (light.position - Layout.LanternPivot).magnitude, 2);
+			Vector3 now = light.position - light.parent.position;
+			Assert.True((now - was).magnitude > 0.5f);
+			Assert.Equal(Layout.LightBelow, now.magnitude, 2);
 		}
 	}
 }
