@@ -14,23 +14,14 @@ public class LevelTests
 	static Play Open()
 	{
 		Play play = new Play("PlayedOnce=1");
-		Run(play, "frames 50", "click Chapter1", "click Level03", "frames 2");
+		play.Checked("frames 50", "click Chapter1", "click Level03", "frames 2");
 		return play;
-	}
-
-	// Runs the commands; none may miss its button or throw.
-	static string Run(Play play, params string[] commands)
-	{
-		string output = play.Run(commands);
-		Assert.DoesNotContain("no visible object", output);
-		Assert.DoesNotContain("exception", output);
-		return output;
 	}
 
 	// Presses on the ninja and drags toward a world point; returns the objects (and the aim lines) then.
 	static string Aim(Play play, float x, float y)
 	{
-		return Run(play, Finger("down", GameObject.Find("Pivot").transform.position), Finger("move", new Vector3(x, y, 0)), "objects");
+		return play.Checked(Finger("down", GameObject.Find("Pivot").transform.position), Finger("move", new Vector3(x, y, 0)), "objects");
 	}
 
 	// Aims, lets go, then runs the frames given.
@@ -42,7 +33,7 @@ public class LevelTests
 
 	static string Release(Play play, float x, float y, int frames)
 	{
-		return Run(play, Finger("up", new Vector3(x, y, 0)), "frames " + frames);
+		return play.Checked(Finger("up", new Vector3(x, y, 0)), "frames " + frames);
 	}
 
 	// The finger on the screen over a world point.
@@ -65,11 +56,6 @@ public class LevelTests
 		return float.Parse(g.Value, CultureInfo.InvariantCulture);
 	}
 
-	static int Count(string text, string part)
-	{
-		return Regex.Matches(text, Regex.Escape(part)).Count;
-	}
-
 	static void Has(string text, params string[] parts)
 	{
 		foreach (string part in parts)
@@ -88,12 +74,12 @@ public class LevelTests
 		using (Play play = Open())
 		{
 			Assert.Equal(4, Game.currentLevel);
-			string objects = Run(play, "objects");
+			string objects = play.Checked("objects");
 			Assert.Equal(Layout.Ninja, At(objects, Ninja));
 			Has(objects, "enemies alive: 4");
-			Has(Run(play, "frames 60", "show"), "TextMove \"" + Layout.GoldMoves + "\"", "TextTime \"" + Layout.GoldSeconds + ":00\"", "IconPeopleBronze");
-			Has(Run(play, "click PauseBtn"), "TextLevel \"4\"");
-			Run(play, "click Resume");
+			Has(play.Checked("frames 60", "show"), "TextMove \"" + Layout.GoldMoves + "\"", "TextTime \"" + Layout.GoldSeconds + ":00\"", "IconPeopleBronze");
+			Has(play.Checked("click PauseBtn"), "TextLevel \"4\"");
+			play.Checked("click Resume");
 			Has(Dash(play, Layout.Ninja.x, Layout.MaxY, 30), "TextTime \"29:");
 		}
 	}
@@ -119,15 +105,15 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string landed = Dash(play, Layout.EnemyStatic.x - 1.5f, Layout.MinY, 15) + Run(play, "objects");
-			Assert.Equal(1, Count(landed, "sound: Kill\n"));
+			string landed = Dash(play, Layout.EnemyStatic.x - 1.5f, Layout.MinY, 15) + play.Checked("objects");
+			Assert.Equal(1, Play.Count(landed, "sound: Kill\n"));
 			Has(landed, "SushiExplosion(Clone) at (-6, 1, 0)", "enemies alive: 3", "TextMove \"2\"");
-			string dashed = Dash(play, Layout.MaxX, 3.15f, 15) + Run(play, "objects");
-			Assert.Equal(1, Count(dashed, "sound: Kill\n"));
-			Assert.Equal(2, Count(dashed, "SushiExplosion(Clone) at"));
+			string dashed = Dash(play, Layout.MaxX, 3.15f, 15) + play.Checked("objects");
+			Assert.Equal(1, Play.Count(dashed, "sound: Kill\n"));
+			Assert.Equal(2, Play.Count(dashed, "SushiExplosion(Clone) at"));
 			Has(dashed, "enemies alive: 2", "TextMove \"1\"");
 			Assert.Equal(Layout.MaxX - 0.8f, At(dashed, Ninja).x, 2);
-			string later = Run(play, "frames 90", "objects");
+			string later = play.Checked("frames 90", "objects");
 			Assert.DoesNotContain("EnemyStatic at", later);
 			Assert.DoesNotContain("EnemyPatrol at", later);
 		}
@@ -138,12 +124,12 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string dash = Dash(play, Layout.MaxX, Layout.EnemyStatic.y, 12) + Run(play, "objects");
-			Assert.Equal(3, Count(dash, "sound: Kill\n"));
+			string dash = Dash(play, Layout.MaxX, Layout.EnemyStatic.y, 12) + play.Checked("objects");
+			Assert.Equal(3, Play.Count(dash, "sound: Kill\n"));
 			Has(dash, "sound: Jump_Slow_Motion", "enemies alive: 1");
 			Assert.True(Time.timeScale < 1);
 			CloseUp(dash);
-			Has(Run(play, "frames 100", "objects"), "sound: Kill_Slow_Motion", "enemies alive: 0", "LevelCompleted");
+			Has(play.Checked("frames 100", "objects"), "sound: Kill_Slow_Motion", "enemies alive: 0", "LevelCompleted");
 		}
 	}
 
@@ -152,7 +138,7 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string bounce = Dash(play, Layout.Mushroom.x - 0.5f, Layout.Mushroom.y, 30) + Run(play, "objects");
+			string bounce = Dash(play, Layout.Mushroom.x - 0.5f, Layout.Mushroom.y, 30) + play.Checked("objects");
 			Has(bounce, "sound: Mushroom", "TextMove \"2\"");
 			Vector3 ninja = At(bounce, Ninja);
 			Assert.True(ninja.x < Layout.Mushroom.x - 0.5f && ninja.y > Layout.MaxY - 2, "landed at " + ninja);
@@ -167,10 +153,10 @@ public class LevelTests
 			Dash(play, Layout.MaxX, 7, 20);
 			Vector3 light = Layout.EnemyTurning + new Vector3(Layout.LightAhead, 0, 0);
 			Has(Aim(play, light.x, light.y), " red\n");
-			string caught = Release(play, light.x, light.y, 10) + Run(play, "objects");
+			string caught = Release(play, light.x, light.y, 10) + play.Checked("objects");
 			Has(caught, "sound: Jump_Slow_Motion");
 			CloseUp(caught);
-			Has(Run(play, "frames 60"), "sound: Cat", "sound: Hit", "analytics: event Gameplay_LevelFailed/Level3_/",
+			Has(play.Checked("frames 60"), "sound: Cat", "sound: Hit", "analytics: event Gameplay_LevelFailed/Level3_/",
 				"analytics: event Gameplay_LevelStart/Retry/Level3_/2", "TextMove \"3\"");
 		}
 	}
@@ -180,15 +166,15 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string spiked = Dash(play, Layout.Spikes.x + 0.5f, Layout.Spikes.y, 40) + Run(play, "objects");
+			string spiked = Dash(play, Layout.Spikes.x + 0.5f, Layout.Spikes.y, 40) + play.Checked("objects");
 			Has(spiked, "sound: Splash");
 			CloseUp(spiked);
-			Has(Run(play, "frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
+			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
-			string cut = Dash(play, Layout.MaxX, GameObject.Find("Pivot").transform.position.y, 5) + Run(play, "objects");
+			string cut = Dash(play, Layout.MaxX, GameObject.Find("Pivot").transform.position.y, 5) + play.Checked("objects");
 			Has(cut, "sound: Game_CutBamboo");
 			Assert.DoesNotContain("LanternAndLight/Light at", cut);
-			string lantern = Level + "Lantern/LanternAndLight/LanternAndLight", later = Run(play, "frames 30", "objects");
+			string lantern = Level + "Lantern/LanternAndLight/LanternAndLight", later = play.Checked("frames 30", "objects");
 			Assert.True(At(later, lantern).y < At(cut, lantern).y - 3);
 			Assert.Equal(At(cut, Level + "Lantern"), At(later, Level + "Lantern"));
 		}
@@ -200,10 +186,10 @@ public class LevelTests
 		using (Play play = Open())
 		{
 			string rescued = Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
-			Assert.Equal(2, Count(rescued, "sound: Game_RescueOrphanBronzeSilver"));
-			Assert.Equal(1, Count(rescued, "sound: Game_RescueOrphanGold"));
-			rescued = Run(play, "show", "objects");
-			Assert.Equal(3, Count(rescued, "FX_Orphan"));
+			Assert.Equal(2, Play.Count(rescued, "sound: Game_RescueOrphanBronzeSilver"));
+			Assert.Equal(1, Play.Count(rescued, "sound: Game_RescueOrphanGold"));
+			rescued = play.Checked("show", "objects");
+			Assert.Equal(3, Play.Count(rescued, "FX_Orphan"));
 			foreach (string rank in new[] { "Bronze", "Silver", "Gold" })
 			{
 				Has(rescued, "IconPeople" + rank + " [Cleared]");
@@ -219,30 +205,30 @@ public class LevelTests
 		{
 			string patrol = Level + "EnemyPatrol", shark = Level + "EnemyPatrolShark", turning = Level + "EnemyTurningScared" + Halo;
 			Func<string, string, double> ahead = (objects, enemy) => Math.Round(At(objects, enemy + Halo).x - At(objects, enemy).x, 1);
-			string walking = Run(play, "frames 30", "objects"), atEnd = Run(play, "frames 45", "objects");
-			string resting = Run(play, "frames 75", "objects");
+			string walking = play.Checked("frames 30", "objects"), atEnd = play.Checked("frames 45", "objects");
+			string resting = play.Checked("frames 75", "objects");
 			Assert.True(At(walking, patrol).x < At(atEnd, patrol).x && ahead(resting, patrol) == Layout.LightAhead);
 			Assert.Equal(0.2, ahead(resting, shark));
 			Assert.Equal(new Vector3(4, 1, 0), At(walking, turning));
-			string turned = Run(play, "frames 135", "objects");
+			string turned = play.Checked("frames 135", "objects");
 			Assert.Equal(new Vector3(0, 1, 0), At(turned, turning));
 			Assert.Equal(Layout.LightAhead, ahead(turned, shark));
 			Assert.Equal(At(atEnd, patrol), At(turned, patrol));
 			Assert.Equal(-Layout.LightAhead, ahead(turned, patrol));
-			string asleep = Run(play, "frames 210", "objects");
+			string asleep = play.Checked("frames 210", "objects");
 			Assert.True(At(asleep, patrol).x < At(atEnd, patrol).x - 1 && ahead(asleep, patrol) == -Layout.LightAhead);
 			Has(asleep, "EnemyStatic/zzz(Clone)");
 			Assert.True(At(asleep, Level + "EnemyStatic" + Halo).x < Layout.EnemyStatic.x + 0.5f);
-			string awake = Run(play, "frames 60", "objects");
+			string awake = play.Checked("frames 60", "objects");
 			Assert.DoesNotContain("zzz", awake);
 			Assert.Equal(StaticLight, At(awake, Level + "EnemyStatic" + Halo));
 			Assert.Equal(new Vector3(4, 1, 0), At(awake, turning));
-			Run(play, "frames 52");
-			string alerted = Dash(play, Layout.MaxX, 4.2f, 15) + Run(play, "objects");
+			play.Checked("frames 52");
+			string alerted = Dash(play, Layout.MaxX, 4.2f, 15) + play.Checked("objects");
 			Has(alerted, "EnemyAlert(Clone) at (" + At(alerted, patrol).x.ToString(CultureInfo.InvariantCulture));
-			string still = Run(play, "frames 60", "objects");
+			string still = play.Checked("frames 60", "objects");
 			Assert.Equal(At(alerted, patrol), At(still, patrol));
-			Assert.NotEqual(At(still, patrol), At(Run(play, "frames 60", "objects"), patrol));
+			Assert.NotEqual(At(still, patrol), At(play.Checked("frames 60", "objects"), patrol));
 		}
 	}
 
@@ -251,15 +237,15 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string far = Run(play, "down 400 300", "move 600 300", "objects", "up 600 300", "frames 10");
+			string far = play.Checked("down 400 300", "move 600 300", "objects", "up 600 300", "frames 10");
 			Has(far, "aim line: off");
-			string still = far + Dash(play, Layout.Ninja.x + 1, Layout.Ninja.y + 1, 10) + Run(play, "objects");
+			string still = far + Dash(play, Layout.Ninja.x + 1, Layout.Ninja.y + 1, 10) + play.Checked("objects");
 			Assert.DoesNotContain("sound: Jump", still);
 			Assert.Equal(Layout.Ninja, At(still, Ninja));
-			Run(play, "frames 260");
+			play.Checked("frames 260");
 			Has(Aim(play, Layout.MaxX, Layout.EnemyStatic.y), " red\n");
 			string caught = Release(play, Layout.MaxX, Layout.EnemyStatic.y, 60);
-			Assert.Equal(1, Count(caught, "sound: Kill\n"));
+			Assert.Equal(1, Play.Count(caught, "sound: Kill\n"));
 			Has(caught, "sound: Cat");
 		}
 	}
@@ -271,7 +257,7 @@ public class LevelTests
 		{
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			Has(Dash(play, StaticLight.x, Layout.MinY, 90), "sound: Cat", "IconPeopleGold [Cleared]", "Gameplay_LevelStart/Retry/Level3_/2");
-			string again = Run(play, "show", "objects");
+			string again = play.Checked("show", "objects");
 			Has(again, "TextMove \"3\"", "TextTime \"30:00\"", "enemies alive: 4");
 			Assert.DoesNotContain("[Cleared]", again);
 			Assert.Equal(Layout.OrphanGold, At(again, Level + "OrphanGold"));
@@ -287,17 +273,17 @@ public class LevelTests
 		{
 			Vector3 light = GameObject.Find("Light").transform.position;
 			Has(Aim(play, light.x, light.y), " red\n");
-			string lit = Release(play, light.x, light.y, 40) + Run(play, "objects");
+			string lit = Release(play, light.x, light.y, 40) + play.Checked("objects");
 			Has(lit, "sound: Game_DiscoveredByLight");
 			CloseUp(lit);
-			Has(Run(play, "frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
+			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			float top = Layout.TrapWall.y + Layout.TrapWallSize.y / 2;
-			Assert.Equal(Layout.TrapWall.x + 0.5f, At(Dash(play, Layout.TrapWall.x + 0.5f, top, 15) + Run(play, "objects"), Ninja).x, 1);
-			string trapped = Run(play, "frames 90", "objects");
+			Assert.Equal(Layout.TrapWall.x + 0.5f, At(Dash(play, Layout.TrapWall.x + 0.5f, top, 15) + play.Checked("objects"), Ninja).x, 1);
+			string trapped = play.Checked("frames 90", "objects");
 			Has(trapped, "sound: StaticLight");
 			CloseUp(trapped);
-			Has(Run(play, "frames 60"), "Gameplay_LevelStart/Retry/Level3_/3");
+			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/3");
 		}
 	}
 
@@ -308,11 +294,11 @@ public class LevelTests
 		{
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			// its third nap: the patrol rests at its far end, its light off the dash's path
-			Has(Run(play, "frames 1385", "objects"), "zzz(Clone)");
-			string napping = Dash(play, StaticLight.x, Layout.MinY, 10) + Run(play, "objects");
+			Has(play.Checked("frames 1385", "objects"), "zzz(Clone)");
+			string napping = Dash(play, StaticLight.x, Layout.MinY, 10) + play.Checked("objects");
 			Assert.Equal(StaticLight.x, At(napping, Ninja).x, 1);
 			Assert.DoesNotContain("sound: Cat", napping);
-			Has(Run(play, "frames 60"), "sound: Cat");
+			Has(play.Checked("frames 60"), "sound: Cat");
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The game keeps its state in statics, as Unity scripts do: one start at a time.
@@ -31,6 +32,21 @@ public class Play : IDisposable
 		}
 		Output = text.ToString();
 		return Output;
+	}
+
+	// Runs the commands as Run does; none may miss its button or throw.
+	public string Checked(params string[] commands)
+	{
+		string output = Run(commands);
+		Assert.DoesNotContain("no visible object", output);
+		Assert.DoesNotContain("exception", output);
+		return output;
+	}
+
+	// How many times the part stands in the text.
+	public static int Count(string text, string part)
+	{
+		return Regex.Matches(text, Regex.Escape(part)).Count;
 	}
 
 	public void Dispose()

@@ -12,17 +12,8 @@ public class ResultsTests
 	{
 		Play play = new Play(prefs.Length > 0 ? prefs : new[] { "PlayedOnce=1" });
 		Assert.DoesNotContain("exception", play.Output);
-		Run(play, "frames 50", "click Chapter1", "click " + tile, "frames 5");
+		play.Checked("frames 50", "click Chapter1", "click " + tile, "frames 5");
 		return play;
-	}
-
-	// Runs the commands; none may miss its button or throw.
-	static string Run(Play play, params string[] commands)
-	{
-		string output = play.Run(commands);
-		Assert.DoesNotContain("no visible object", output);
-		Assert.DoesNotContain("exception", output);
-		return output;
 	}
 
 	// Presses on the ninja and lifts the finger toward a world point.
@@ -30,7 +21,7 @@ public class ResultsTests
 	{
 		Vector3 from = Camera.main.WorldToScreenPoint(GameObject.Find("Pivot").transform.position);
 		Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
-		return Run(play, Finger("down", from), Finger("move", to), Finger("up", to));
+		return play.Checked(Finger("down", from), Finger("move", to), Finger("up", to));
 	}
 
 	static string Finger(string command, Vector3 at)
@@ -44,10 +35,10 @@ public class ResultsTests
 		string output = "";
 		if (orphans)
 		{
-			output += Dash(play, Layout.Ninja.x, Layout.MaxY) + Run(play, "frames 40");
-			output += Dash(play, Layout.Ninja.x, Layout.MinY) + Run(play, "frames 40");
+			output += Dash(play, Layout.Ninja.x, Layout.MaxY) + play.Checked("frames 40");
+			output += Dash(play, Layout.Ninja.x, Layout.MinY) + play.Checked("frames 40");
 		}
-		return output + Dash(play, Layout.MaxX, Layout.EnemyStatic.y) + Run(play, "frames 90");
+		return output + Dash(play, Layout.MaxX, Layout.EnemyStatic.y) + play.Checked("frames 90");
 	}
 
 	// Where the bread (or bombs) in flight will be when the finger lifts, two frames on.
@@ -81,23 +72,18 @@ public class ResultsTests
 				clear &= along < 0 || (off - way * along).magnitude > 2;
 			}
 			if (clear)
-				return Dash(play, target.x, target.y) + Run(play, "frames 20");
+				return Dash(play, target.x, target.y) + play.Checked("frames 20");
 		}
-		return Run(play, "frames 3");
+		return play.Checked("frames 3");
 	}
 
 	static string WinBonus(Play play)
 	{
 		string output = "";
-		for (int i = 0; i < 80 && Count(output, "sound: Bonus_CutBread") < Layout.BonusGold; i++)
+		for (int i = 0; i < 80 && Play.Count(output, "sound: Bonus_CutBread") < Layout.BonusGold; i++)
 			output += Cut(play);
 		Assert.DoesNotContain("Bonus_HitABomb", output);
-		return output + Run(play, "frames 150");
-	}
-
-	static int Count(string text, string line)
-	{
-		return Regex.Matches(text, Regex.Escape(line)).Count;
+		return output + play.Checked("frames 150");
 	}
 
 	[Fact]
@@ -105,21 +91,21 @@ public class ResultsTests
 	{
 		using (Play play = Open("Level02"))
 		{
-			Run(play, "click PauseBtn");
+			play.Checked("click PauseBtn");
 			Assert.Contains("PauseBar", Host.Screen());
 			Assert.Equal(0, Time.timeScale);
-			string still = Run(play, "objects");
-			Run(play, "frames 30");
-			Assert.Equal(still, Run(play, "objects"));
-			Run(play, "click SoundOn", "click MusicOn");
+			string still = play.Checked("objects");
+			play.Checked("frames 30");
+			Assert.Equal(still, play.Checked("objects"));
+			play.Checked("click SoundOn", "click MusicOn");
 			// 1 = off
 			Assert.Equal(1, PlayerPrefs.GetInt("AudioEnabled"));
 			Assert.Equal(1, PlayerPrefs.GetInt("MusicEnabled"));
-			Run(play, "click Resume", "frames 30");
+			play.Checked("click Resume", "frames 30");
 			Assert.DoesNotContain("PauseBar", Host.Screen());
-			Assert.NotEqual(still, Run(play, "objects"));
-			Assert.Contains("analytics: event Gameplay_LevelStart/Retry/Level2_/2", Run(play, "click BtnReplay", "frames 2"));
-			Run(play, "click PauseBtn", "click Levels");
+			Assert.NotEqual(still, play.Checked("objects"));
+			Assert.Contains("analytics: event Gameplay_LevelStart/Retry/Level2_/2", play.Checked("click BtnReplay", "frames 2"));
+			play.Checked("click PauseBtn", "click Levels");
 			Assert.Contains("Level02 [Up]", Host.Screen());
 			Assert.Null(GameObject.Find("Ninja"));
 		}
@@ -133,14 +119,14 @@ public class ResultsTests
 			string screen = Host.Screen();
 			Assert.Contains("TutorialNormal\n  Banner1", screen);
 			Assert.DoesNotContain("  Bonus\n", screen);
-			Assert.DoesNotContain("sound: Jump", Dash(play, Layout.MaxX, 1) + Run(play, "frames 10"));
-			Run(play, "click ok");
+			Assert.DoesNotContain("sound: Jump", Dash(play, Layout.MaxX, 1) + play.Checked("frames 10"));
+			play.Checked("click ok");
 			Assert.DoesNotContain("TutorialNormal", Host.Screen());
-			Run(play, "click PauseBtn", "click Levels", "click BLevel00", "frames 2");
+			play.Checked("click PauseBtn", "click Levels", "click BLevel00", "frames 2");
 			screen = Host.Screen();
 			Assert.Contains("  Bonus\n", screen);
 			Assert.DoesNotContain("Banner1", screen);
-			Assert.Contains("Gameplay_LevelStart/Selector/Level0B_/2", Run(play, "click ok", "frames 2"));
+			Assert.Contains("Gameplay_LevelStart/Selector/Level0B_/2", play.Checked("click ok", "frames 2"));
 			Assert.DoesNotContain("TutorialNormal", Host.Screen());
 		}
 	}
@@ -150,11 +136,11 @@ public class ResultsTests
 	{
 		using (Play play = Open("BLevel01"))
 		{
-			Run(play, "frames 100");
+			play.Checked("frames 100");
 			Assert.NotEmpty(Flying(false));
 			Assert.NotEmpty(Flying(true));
 			string output = WinBonus(play);
-			Assert.Equal(Layout.BonusGold, Count(output, "sound: Bonus_CutBread"));
+			Assert.Equal(Layout.BonusGold, Play.Count(output, "sound: Bonus_CutBread"));
 			Assert.Contains("LevelCompleted", Host.Screen());
 			Assert.Contains("analytics: event Gameplay_LevelWin/Level1B_/1/", output);
 			Assert.Equal(6, PlayerPrefs.GetInt("CoinRemaining"));
@@ -166,13 +152,13 @@ public class ResultsTests
 	{
 		using (Play play = Open("BLevel01"))
 		{
-			Run(play, "frames 100");
+			play.Checked("frames 100");
 			Vector3 bomb = Flying(true)[0];
 			Dash(play, bomb.x, bomb.y);
-			string output = Run(play, "frames 20");
+			string output = play.Checked("frames 20");
 			Assert.Contains("sound: Bonus_HitABomb", output);
-			Assert.Contains("Camera/WhiteFlash", Run(play, "objects"));
-			output = Run(play, "frames 60");
+			Assert.Contains("Camera/WhiteFlash", play.Checked("objects"));
+			output = play.Checked("frames 60");
 			Assert.Contains("analytics: event Gameplay_LevelFailed/Level1B_/", output);
 			Assert.Contains("Gameplay_LevelStart/Retry/Level1B_/2", output);
 			Assert.DoesNotContain("LevelCompleted", Host.Screen());
@@ -225,7 +211,7 @@ public class ResultsTests
 		using (Play play = Open("Level02"))
 		{
 			Win(play, false);
-			string output = Run(play, "click Next", "frames 2");
+			string output = play.Checked("click Next", "frames 2");
 			Assert.Equal(4, Game.currentLevel);
 			Assert.Contains("Gameplay_LevelStart/Next/Level3_/1", output);
 			Assert.DoesNotContain("LevelCompleted", Host.Screen());
@@ -240,7 +226,7 @@ public class ResultsTests
 		{
 			Win(play, false);
 			Assert.Equal(1, PlayerPrefs.GetInt("Level0B_Status"));
-			Run(play, "click Next", "frames 2");
+			play.Checked("click Next", "frames 2");
 			Assert.Equal(5, Game.currentLevel);
 			Assert.Contains("Level04 [", Host.Screen());
 			Assert.Null(GameObject.Find("Ninja"));
@@ -248,7 +234,7 @@ public class ResultsTests
 		using (Play play = Open("BLevel01"))
 		{
 			WinBonus(play);
-			Assert.Contains("Gameplay_LevelStart/Next/Level8_/1", Run(play, "click Next", "frames 2"));
+			Assert.Contains("Gameplay_LevelStart/Next/Level8_/1", play.Checked("click Next", "frames 2"));
 			Assert.Equal(Game.LevelType.Standard, Game.currentLevelType);
 		}
 	}
@@ -259,14 +245,14 @@ public class ResultsTests
 		using (Play play = Open("Level02"))
 		{
 			Win(play, false);
-			Assert.Contains("Gameplay_LevelStart/Retry/Level2_/2", Run(play, "click Retry", "frames 2"));
+			Assert.Contains("Gameplay_LevelStart/Retry/Level2_/2", play.Checked("click Retry", "frames 2"));
 			Assert.DoesNotContain("LevelCompleted", Host.Screen());
 			Win(play, false);
-			Run(play, "click Levels");
+			play.Checked("click Levels");
 			Assert.Contains("Level02 [", Host.Screen());
-			Run(play, "click Level02", "frames 5");
+			play.Checked("click Level02", "frames 5");
 			Win(play, false);
-			Assert.Contains("analytics: screen Meta", Run(play, "click Meta", "frames 2"));
+			Assert.Contains("analytics: screen Meta", play.Checked("click Meta", "frames 2"));
 			Assert.Null(GameObject.Find("Ninja"));
 		}
 	}
@@ -278,13 +264,13 @@ public class ResultsTests
 		using (Play play = Open("BLevel01"))
 		{
 			WinBonus(play);
-			Assert.Contains(Prompt, Run(play, "click Meta", "frames 2"));
+			Assert.Contains(Prompt, play.Checked("click Meta", "frames 2"));
 		}
 		using (Play play = Open("BLevel01"))
 		{
 			Dash(play, Layout.Ninja.x, Layout.MaxY);
-			Assert.Contains("Gameplay_LevelWin/Level1B_/0/", Run(play, "frames 1100"));
-			Assert.DoesNotContain("review prompt", Run(play, "click Meta", "frames 2"));
+			Assert.Contains("Gameplay_LevelWin/Level1B_/0/", play.Checked("frames 1100"));
+			Assert.DoesNotContain("review prompt", play.Checked("click Meta", "frames 2"));
 		}
 	}
 
@@ -300,7 +286,7 @@ public class ResultsTests
 			Assert.Contains("sound: Complete_StarLand", output);
 			float low = music.volume;
 			Assert.True(low < before / 2);
-			Run(play, "click Levels", "frames 30");
+			play.Checked("click Levels", "frames 30");
 			Assert.True(music.volume > low);
 			Assert.False(music.mute);
 		}
@@ -311,7 +297,7 @@ public class ResultsTests
 	{
 		using (Play play = Open("Level02", "PlayedOnce=1", "AudioEnabled=1", "MusicEnabled=1"))
 		{
-			string output = play.Output + Win(play, false) + Run(play, "click Levels", "frames 30");
+			string output = play.Output + Win(play, false) + play.Checked("click Levels", "frames 30");
 			Assert.DoesNotContain("sound:", output);
 			AudioSource music = GameObject.Find("SwfCamera").GetComponent<AudioSource>();
 			Assert.True(music.mute);
@@ -325,8 +311,8 @@ public class ResultsTests
 		{
 			Screen.width = 1280;
 			Screen.height = 800;
-			Run(play, "frames 50", "click Chapter1", "click Level02", "frames 2");
-			Assert.Contains("Camera/WhiteFlash", Run(play, "objects"));
+			play.Checked("frames 50", "click Chapter1", "click Level02", "frames 2");
+			Assert.Contains("Camera/WhiteFlash", play.Checked("objects"));
 			foreach (Vector3 corner in new[] { new Vector3(Layout.MinX, Layout.MinY, 0), new Vector3(Layout.MaxX, Layout.MaxY, 0) })
 			{
 				Vector3 seen = Camera.main.WorldToScreenPoint(corner);
@@ -335,7 +321,7 @@ public class ResultsTests
 			}
 			Transform light = GameObject.Find("Light").transform;
 			Vector3 was = light.position - light.parent.position;
-			Assert.DoesNotContain("Camera/WhiteFlash", Run(play, "frames 60", "objects"));
+			Assert.DoesNotContain("Camera/WhiteFlash", play.Checked("frames 60", "objects"));
 			Vector3 now = light.position - light.parent.position;
 			Assert.True((now - was).magnitude > 0.5f);
 			Assert.Equal(Layout.LightBelow, now.magnitude, 2);
