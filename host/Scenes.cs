@@ -24,7 +24,7 @@ public static class Scenes
 	public const int LevelCount = 73, BonusLevelCount = 18;
 
 	static GameObject prefabs;
-	static GameObject standardLevel, bonusLevel;
+	static GameObject standardLevel, bonusLevel, smokePuff;
 	static List<GameObject> uiSounds, gameSounds;
 
 	// Registers the scenes and builds the prefabs (after Engine.Reset, which destroys everything).
@@ -50,6 +50,7 @@ public static class Scenes
 			gameSounds.Add(Sound(name));
 		standardLevel = Levels.Standard(prefabs);
 		bonusLevel = Levels.Bonus(prefabs);
+		smokePuff = Placeholder("SmokePuff");
 	}
 
 	static GameObject Sound(string name)
@@ -69,8 +70,7 @@ public static class Scenes
 	{
 		GameObject swfCamera = new GameObject("SwfCamera");
 		swfCamera.AddComponent<Camera>();
-		AudioSource music = swfCamera.AddComponent<AudioSource>();
-		music.volume = 1;
+		swfCamera.AddComponent<AudioSource>();
 		GameObject crossPromo = Make("CrossPromoCam", swfCamera, Vector3.zero);
 		// SwfCameraManager first: on a second load it destroys this duplicate before the others wake.
 		SwfCameraManager manager = swfCamera.AddComponent<SwfCameraManager>();
@@ -98,7 +98,7 @@ public static class Scenes
 		game.WorldMaxX = Layout.MaxX;
 		game.WorldMinY = Layout.MinY;
 		game.WorldMaxY = Layout.MaxY;
-		game.SmokePuff = Placeholder("SmokePuff");
+		game.SmokePuff = smokePuff;
 		AudioManager audio = gameObject.AddComponent<AudioManager>();
 		audio.sounds = new List<GameObject>(gameSounds);
 
