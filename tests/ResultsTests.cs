@@ -262,8 +262,10 @@ public class ResultsTests
 		const string Prompt = "review prompt: Rate this app / Rate our game or get Nun-jutsued!";
 		using (Play play = Open("BLevel01"))
 		{
-			WinBonus(play);
-			Assert.Contains(Prompt, play.Checked("click Meta", "frames 2"));
+			string output = WinBonus(play) + play.Checked("click Meta", "frames 2");
+			Assert.Contains(Prompt, output);
+			Assert.Equal(1, Play.Count(output, "flurry: LevelCompleted"));
+			Assert.Equal(1, Play.Count(output, "analytics: screen Level_1B_Completed"));
 		}
 		using (Play play = Open("BLevel01"))
 		{

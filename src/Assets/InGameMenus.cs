@@ -4,7 +4,7 @@ using UnityEngine;
 public static class InGameMenus {
     // The level is won: the HUD goes, the level-completed screen shows the results and saves them
     public static void OpenLevelClearedMenu() {
-        if (SwfCameraManager.LevelCompleted.IsActive) {
+        if (SwfCameraManager.LevelCompleted.IsActive || !Game.gameIsPlayable) {
             return;
         }
 
