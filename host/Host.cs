@@ -21,12 +21,14 @@ public class Host
 	// True after quit, or when the game asked to quit (Application.Quit).
 	public bool Stopped { get; private set; }
 
-	// A fresh start, as a new run of the app: engine and game statics reset, prefs read from prefsFile,
-	// the first scene loaded by the first frame.
-	public static Host Start(string prefsFile)
+	// A fresh start, as a new run of the app: engine and game statics reset, prefs read from prefsFile, a screen of
+	// width x height pixels, the first scene loaded by the first frame.
+	public static Host Start(string prefsFile, int width = 1024, int height = 768)
 	{
 		PlayerPrefs.FilePath = prefsFile;
 		Engine.Reset();
+		UnityEngine.Screen.width = width;
+		UnityEngine.Screen.height = height;
 		ResetStatics(typeof(Game).Assembly);
 		Scenes.Register();
 		Application.LoadLevelAsync("LevelSelector");

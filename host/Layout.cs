@@ -7,9 +7,10 @@ public static class Layout
 	// World bounds (Game.WorldMinX...): the walls' inner faces.
 	public const float MinX = -14, MaxX = 14, MinY = 0, MaxY = 20;
 
-	// Main camera (CameraTravel.Position4x3 / Position16x9): frames the whole play area.
+	// Main camera (CameraTravel.Position4x3 / Position16x9): frames the whole play area; the play area's height
+	// sets the distance, so a 16:9 screen (as wide as needed) frames it from nearer.
 	public static readonly Vector3 Camera4x3 = new Vector3(0, 10, -20);
-	public static readonly Vector3 Camera16x9 = new Vector3(0, 10, -20);
+	public static readonly Vector3 Camera16x9 = new Vector3(0, 10, -18);
 
 	// The ninja stands on the floor at the left; its Pivot (the aim's origin) is 0.9 above it.
 	public static readonly Vector3 Ninja = new Vector3(-11, 0.1f, 0);

@@ -327,5 +327,12 @@ public class ResultsTests
 			Assert.True((now - was).magnitude > 0.5f);
 			Assert.Equal(Layout.LightBelow, now.magnitude, 2);
 		}
+		using (Play play = new Play("PlayedOnce=1"))
+		{
+			Screen.width = 1280;
+			Screen.height = 720;
+			play.Checked("frames 50", "click Chapter1", "click Level02", "frames 2");
+			Assert.Equal(0, (Camera.main.transform.position - Layout.Camera16x9).magnitude, 2);
+		}
 	}
 }
