@@ -255,7 +255,8 @@ public class Host
 	}
 
 	// A new run of the app starts with the game's statics at their initial values: they are noted at the first
-	// start of this process and put back at each start (collections, which start empty, as new empty ones).
+	// start of this process and put back at each start (collections, which start empty, as new empty ones); the host's
+	// own statics, this record among them, are left out.
 	static Dictionary<FieldInfo, object> initialStatics;
 
 	static void ResetStatics(Assembly assembly)
@@ -265,7 +266,7 @@ public class Host
 			initialStatics = new Dictionary<FieldInfo, object>();
 			foreach (Type type in assembly.GetTypes())
 			{
-				if (type.IsGenericTypeDefinition)
+				if (type.IsGenericTypeDefinition || type == typeof(Host))
 					continue;
 				RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -173,7 +173,7 @@ public static class Levels
 	}
 
 	// An enemy (tag and layer Enemy) looking right, with its bones, its animation clips and its light:
-	// LightHalo (HaloPosition) holding the light zones LightAhead in front (LightZone kills, LightZoneAlert alerts).
+	// LightHalo (HaloPosition) holding the light zones LightAhead in front (LightZoneDeath kills, LightZoneAlert alerts).
 	static T Enemy<T>(string name, GameObject level, Vector3 position, string[] clips, bool shark) where T : Enemy
 	{
 		GameObject enemy = Scenes.Make(name, level, position);
@@ -192,7 +192,7 @@ public static class Levels
 		GameObject center = Scenes.Make("LightCenter", halo, light);
 		GameObject renderer = Scenes.Make("LightRenderer", halo, light);
 		renderer.AddComponent<MeshRenderer>();
-		GameObject death = LightZone("LightZone", "LightZone", halo, light, Layout.LightRadius);
+		GameObject death = LightZone("LightZoneDeath", "LightZone", halo, light, Layout.LightRadius);
 		GameObject alert = LightZone("LightZoneAlert", "LightZoneAlert", halo, light, Layout.AlertRadius);
 		HaloPosition haloPosition = halo.AddComponent<HaloPosition>();
 		haloPosition.LightPosition = center.transform;

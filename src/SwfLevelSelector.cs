@@ -1481,7 +1481,7 @@ public class SwfLevelSelector {
 		int curCoin = PlayerPrefs.GetInt( "CoinRemaining" );
 		int curHappy = PlayerPrefs.GetInt( "HappyPoint" );
 
-		if( curLevel < CurrentBuilding.NbOfUpgrades ) {
+		if( ( curLevel < CurrentBuilding.NbOfUpgrades ) && ( curCoin >= CurrentBuilding.UpgradeCost ) ) {
 			
 			if( ClipMetaRepairFX.parent != mStage ) {
 				mStage.addChild( ClipMetaRepairFX );

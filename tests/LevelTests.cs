@@ -7,7 +7,7 @@ using Xunit;
 // In a level (Controller, the enemies, SwfInGame, HUD, Game): the host's standard level, as Layout places it.
 public class LevelTests
 {
-	const string Level = "LevelStandard(Clone)/", Ninja = Level + "Ninja", Halo = "/LightHalo/LightZone";
+	const string Level = "LevelStandard(Clone)/", Ninja = Level + "Ninja", Halo = "/LightHalo/LightZoneDeath";
 	static readonly Vector3 StaticLight = Layout.EnemyStatic + new Vector3(Layout.LightAhead, 0, 0);
 
 	// A later start that opens tile Level03 (level 4, standard) once the splash is gone.
@@ -138,7 +138,12 @@ public class LevelTests
 	{
 		using (Play play = Open())
 		{
-			string bounce = Dash(play, Layout.Mushroom.x - 0.5f, Layout.Mushroom.y, 30) + play.Checked("objects");
+			// a mushroom with its one animation and an empty list (as the editor leaves it) plays its hit
+			GameObject mushroom = GameObject.Find("Mushroom");
+			mushroom.GetComponent<BouncingWall>().mushroomAnimationList.Clear();
+			string bounce = Dash(play, Layout.Mushroom.x - 0.5f, Layout.Mushroom.y, 10);
+			Assert.True(mushroom.GetComponent<Animation>().IsPlaying("Hit"));
+			bounce += play.Checked("frames 20", "objects");
 			Has(bounce, "sound: Mushroom", "TextMove \"2\"");
 			Vector3 ninja = At(bounce, Ninja);
 			Assert.True(ninja.x < Layout.Mushroom.x - 0.5f && ninja.y > Layout.MaxY - 2, "landed at " + ninja);
@@ -158,6 +163,11 @@ public class LevelTests
 			CloseUp(caught);
 			Has(play.Checked("frames 60"), "sound: Cat", "sound: Hit", "analytics: event Gameplay_LevelFailed/Level3_/",
 				"analytics: event Gameplay_LevelStart/Retry/Level3_/2", "TextMove \"3\"");
+			// the mushroom's bounce up-left meets a gnome's light from the front: caught as well
+			GameObject.Find("EnemyStatic").transform.position = new Vector3(-10.1f, 16, 0);
+			caught = Dash(play, Layout.Mushroom.x - 0.5f, Layout.Mushroom.y, 20) + play.Checked("objects");
+			Has(caught, "sound: Mushroom", "sound: Jump_Slow_Motion");
+			CloseUp(caught);
 		}
 	}
 
@@ -169,7 +179,8 @@ public class LevelTests
 			string spiked = Dash(play, Layout.Spikes.x + 0.5f, Layout.Spikes.y, 40) + play.Checked("objects");
 			Has(spiked, "sound: Splash");
 			CloseUp(spiked);
-			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
+			// the death spot sent is by the spikes, not where the dead ninja is put away
+			Has(play.Checked("frames 60"), "Gameplay_LevelFailed/Level3_/-12", "Gameplay_LevelStart/Retry/Level3_/2");
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			string cut = Dash(play, Layout.MaxX, GameObject.Find("Pivot").transform.position.y, 5) + play.Checked("objects");
 			Has(cut, "sound: Game_CutBamboo");
@@ -195,6 +206,13 @@ public class LevelTests
 				Has(rescued, "IconPeople" + rank + " [Cleared]");
 				Assert.DoesNotContain("Orphan" + rank + " at", rescued);
 			}
+			// a long play: the path's loop guard counts each dash alone, so many dashes do not reset the level
+			string dashes = "";
+			for (int i = 0; i < 100; i++)
+				dashes += Dash(play, Layout.Ninja.x, Layout.MinY, 10) + Dash(play, Layout.Ninja.x, Layout.MaxY, 10);
+			Assert.DoesNotContain("LevelStart", dashes);
+			Assert.Equal(1, Time.timeScale);
+			Has(play.Checked("show"), "IconPeopleGold [Cleared]");
 		}
 	}
 
@@ -283,7 +301,9 @@ public class LevelTests
 			string trapped = play.Checked("frames 90", "objects");
 			Has(trapped, "sound: StaticLight");
 			CloseUp(trapped);
-			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/3");
+			string failed = play.Checked("frames 60");
+			Has(failed, "Gameplay_LevelStart/Retry/Level3_/3");
+			Assert.Matches(@"Gameplay_LevelFailed/Level3_/\d+/12\d\d\n", failed);
 		}
 	}
 
@@ -298,6 +318,8 @@ public class LevelTests
 			string napping = Dash(play, StaticLight.x, Layout.MinY, 10) + play.Checked("objects");
 			Assert.Equal(StaticLight.x, At(napping, Ninja).x, 1);
 			Assert.DoesNotContain("sound: Cat", napping);
+			// its alert zone sleeps too: the dash through it does not alert the gnome
+			Assert.DoesNotContain("EnemyAlert", napping);
 			Has(play.Checked("frames 60"), "sound: Cat");
 		}
 	}

@@ -143,6 +143,10 @@ public class MenuTests
 			Run(play, ref log, "key Escape", "click YukiHouseBtn");
 			screen = Host.Screen();
 			Assert.Contains("RepairBtn [LockedUp]\n      PlacesCost \"12\"\n", screen);
+			// a locked Repair spends nothing
+			Run(play, ref log, "click RepairBtn");
+			Assert.Equal(6, PlayerPrefs.GetInt("CoinRemaining"));
+			Assert.Equal(0, PlayerPrefs.GetInt("Repairs_YukiHouse"));
 			AssertClean(log);
 		}
 	}

@@ -21,9 +21,9 @@ public class Halo : MonoBehaviour {
 		// Vector of diff * speed
 		rb.velocity = Vector3.zero;
 			if(myTransform.localPosition.x < startingPos.x){
-				rb.velocity = new Vector3((myTransform.localPosition.x - startingPos.x)*RESHAPE_SPEED,0f,0f);
+				rb.velocity = new Vector3((startingPos.x - myTransform.localPosition.x)*RESHAPE_SPEED,0f,0f);
 			}else if(myTransform.localPosition.x > startingPos.x){ 
-				rb.velocity = new Vector3((myTransform.localPosition.x - startingPos.x)*RESHAPE_SPEED,0f,0f);
+				rb.velocity = new Vector3((startingPos.x - myTransform.localPosition.x)*RESHAPE_SPEED,0f,0f);
 			}
 			if(myTransform.localPosition.y < startingPos.y){
 				rb.velocity = new Vector3(rb.velocity.x,(startingPos.y - myTransform.localPosition.y)*RESHAPE_SPEED,0f);

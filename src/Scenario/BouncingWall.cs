@@ -37,7 +37,7 @@ public class BouncingWall : MonoBehaviour {
 	public void Animate(){
 		
 		AudioManager.PlaySound("Mushroom");
-		if(mushroomAnimationList != null)
+		if(mushroomAnimationList != null && mushroomAnimationList.Count > 0)
 		{
 			for(int i = 0; i < mushroomAnimationList.Count; i++)
 			{
@@ -48,7 +48,6 @@ public class BouncingWall : MonoBehaviour {
 		}
 		else
 		{
-			AudioManager.PlaySound("Mushroom");
 			mushroomAnimation.CrossFade(hitString);
 			mushroomAnimation.CrossFadeQueued(idleString);
 		}

@@ -29,7 +29,7 @@ public class EnemyTurningScared_AnimationManager : MonoBehaviour {
 		attack2State.wrapMode = WrapMode.ClampForever;
 		shortAttackState.wrapMode = WrapMode.ClampForever;
 		
-		animation.Play(idleLeftString);
+		enemyAnimation.Play(idleLeftString);
 	}
 
 	public void Attack(float distanceFromPlayer, Vector3 ninjaPos){			

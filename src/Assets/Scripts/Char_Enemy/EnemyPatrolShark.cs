@@ -250,6 +250,11 @@ public class EnemyPatrolShark : Enemy {
 
 	void FixedUpdate ()
 	{
+		if (!isAlive)
+		{
+			rigidbody.velocity = Vector3.zero;
+			return;
+		}
 		direction = waypoints[currentWaypoint].transform.position - transform.position;
 		rigidbody.velocity = direction.normalized * speed;
 		if (direction.x <= 0.1f && direction.x >= -0.1f)

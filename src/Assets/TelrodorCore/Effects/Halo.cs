@@ -56,7 +56,7 @@ public class HaloPosition : MonoBehaviour {
 		
 		// enregistre les rayons et l'echelle initiale pour fixer les reductions et l'agrandissement suivant le meme facteur
 		_startingScale = _myTransform.localScale.x;
-		if(_colliderAlert){
+		if(_myTransform.FindChild("LightZoneAlert")){
 			_colliderAlert = _myTransform.FindChild("LightZoneAlert").GetComponent<SphereCollider>();
 			_colliderDeath = _myTransform.FindChild("LightZoneDeath").GetComponent<SphereCollider>();
 			_startingAlertZoneRadius = _colliderAlert.radius;
@@ -168,8 +168,10 @@ public class HaloPosition : MonoBehaviour {
 		}
 		isLightHidden = true;
 			_smr.enabled = false;//cache le tout
-			_colliderAlert.enabled = false;
-			_colliderDeath.enabled = false;
+			if(_colliderAlert != null){
+				_colliderAlert.enabled = false;
+				_colliderDeath.enabled = false;
+			}
 			ColliderDeath.collider.enabled = false;	
 	}
 	
@@ -179,8 +181,10 @@ public class HaloPosition : MonoBehaviour {
 		}
 		isLightHidden = false;
 		_smr.enabled = true;
-		_colliderAlert.enabled = true;
-		_colliderDeath.enabled = true;
+		if(_colliderAlert != null){
+			_colliderAlert.enabled = true;
+			_colliderDeath.enabled = true;
+		}
 		ColliderDeath.collider.enabled = true;
 	}
 }

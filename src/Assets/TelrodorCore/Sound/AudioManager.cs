@@ -30,6 +30,10 @@ public class AudioManager : MonoBehaviour {
 	
     public static AudioSource GetSource(string clipName)
     {
+		if(!soundList.ContainsKey(clipName)){
+			return null;
+		}
+		
 		GameObject _souce = soundList[clipName];
 		
 		if(_souce != null)

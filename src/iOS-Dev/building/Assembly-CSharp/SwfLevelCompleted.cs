@@ -93,7 +93,6 @@ public class SwfLevelCompleted
 		newLeftStar.addFrameScript(newLeftStar.getFrameLabel("CurrencyPop"), CurrencyPopSound);
 		
 		
-		newLeftStar.userData = _Coin1;
 		newLeftStar.addFrameScript(newLeftStar.getFrameLabel("Stop"), Stop);
 		
 		subClip = newLeftStar.getChildByName("coin") as MovieClip;
@@ -102,6 +101,7 @@ public class SwfLevelCompleted
 		_Coin1 = subClip.getChildByName("coins") as MovieClip;
 		_Coin1.gotoAndStop(1);
 		_Coin1.addFrameScript(_Coin1.getFrameLabel("stop"), StartCoinMovement);
+		newLeftStar.userData = _Coin1;
 		
 		MovieClip newMidStar = ClipLevelCompleted.getChildByName("Stars").getChildByName("NewMidStar") as MovieClip;
 		newMidStar.mouseEnabled = false;
@@ -111,7 +111,6 @@ public class SwfLevelCompleted
 		newMidStar.addFrameScript(newMidStar.getFrameLabel("Sound_Contact"), StarLanSound);
 		newMidStar.addFrameScript(newMidStar.getFrameLabel("CurrencyPop"), CurrencyPopSound);
 		
-		newMidStar.userData = _Coin2;
 		newMidStar.addFrameScript(newMidStar.getFrameLabel("Stop"), Stop);
 		
 		subClip = newMidStar.getChildByName("coin") as MovieClip;
@@ -120,6 +119,7 @@ public class SwfLevelCompleted
 		_Coin2 = subClip.getChildByName("coins") as MovieClip;
 		_Coin2.gotoAndStop(1);
 		_Coin2.addFrameScript(_Coin2.getFrameLabel("stop"), StartCoinMovement);
+		newMidStar.userData = _Coin2;
 		
 		subClip = newMidStar.getChildByName("coin2B1") as MovieClip;
 		subClip.gotoAndStop(1);
@@ -173,7 +173,6 @@ public class SwfLevelCompleted
 		newRightStar.addFrameScript(newRightStar.getFrameLabel("Sound_Contact"), StarLanSound);
 		newRightStar.addFrameScript(newRightStar.getFrameLabel("CurrencyPop"), CurrencyPopSound);
 		
-		newRightStar.userData = _Coin3;
 		newRightStar.addFrameScript(newRightStar.getFrameLabel("Stop"), Stop);
 		
 		subClip = newRightStar.getChildByName("coin") as MovieClip;
@@ -182,6 +181,7 @@ public class SwfLevelCompleted
 		_Coin3 = subClip.getChildByName("coins") as MovieClip;		
 		_Coin3.gotoAndStop(1);
 		_Coin3.addFrameScript(_Coin3.getFrameLabel("stop"), StartCoinMovement);
+		newRightStar.userData = _Coin3;
 		
 		
 		// Prepare buttons
@@ -377,9 +377,6 @@ public class SwfLevelCompleted
 	
 	void ProcessAnalytics(string LevelKey)
 	{
-		_oldSaveS1 = PlayerPrefs.GetInt(LevelKey+"S1", SCORE_STATUS_NONE);
-		_oldSaveS2 = PlayerPrefs.GetInt(LevelKey+"S2", SCORE_STATUS_NONE);
-		_oldSaveS3 = PlayerPrefs.GetInt(LevelKey+"S3", SCORE_STATUS_NONE);
 		// Score for total try
 		if(_oldSaveS1 == 0)
 		{
@@ -648,9 +645,9 @@ public class SwfLevelCompleted
 			if(Game.currentLevelType == Game.LevelType.Intro)
 			{
 				// Tutorials have free scores
-				CollectableScoreUpgrade = 1;
-				MoveScoreUpgrade = 1;
-				TimeScoreUpgrade = 1;
+				CollectableScoreUpgrade = SCORE_STATUS_GOLD - _oldSaveS1;
+				MoveScoreUpgrade = SCORE_STATUS_GOLD - _oldSaveS2;
+				TimeScoreUpgrade = SCORE_STATUS_GOLD - _oldSaveS3;
 				(ClipLevelCompleted.getChildByName("Buttons") as MovieClip).gotoAndStop(2);
 			}
 			else

@@ -52,6 +52,8 @@ public class EnemyStatic_AnimationManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update (){
 		
+		isAlive = this.GetComponent<EnemyStatic>().isAlive;
+		isAlert = this.GetComponent<EnemyStatic>().alert;
 		if((Time.time - InitialStartTime) >= InitialIdleTime && isAlive && !isAlert){
 			Idle();
 		}

@@ -993,6 +993,7 @@ public class Controller : MonoBehaviour {
 			_ninja.collider.enabled = false;
 			bool stop = false;
 			bool stopMushroom = false;
+			cptForDebug = 0;
 			float jumpDistance = 0;
             Vector3 _Ninja4Ray = new Vector3(_ninjaPivot.position.x, _ninjaPivot.position.y, 0);
 			
@@ -1055,7 +1056,7 @@ public class Controller : MonoBehaviour {
 
                         float dir = rayEnemyHit.collider.transform.position.x - enemyParent.transform.position.x;
                         bool good = true;
-                        if ((dir < 0 && direction.x > 0) || (dir > 0 && direction.x < 0))
+                        if ((dir < 0 && myDirection.x > 0) || (dir > 0 && myDirection.x < 0))
                         {
                             good = false;
                         }
@@ -1475,8 +1476,8 @@ public class Controller : MonoBehaviour {
 			}else{
 				SwfCameraManager.Instance.PlaySound ("Bonus_HitABomb");
 			}
-			transform.position = new Vector3(0, 0, -100);
 			DeathCoordinate = _ninjaPivot.position;
+			transform.position = new Vector3(0, 0, -100);
 			Invoke("OpenGameOverMenu", 0.37f);
 
 			loopStop = true;
@@ -1497,8 +1498,8 @@ public class Controller : MonoBehaviour {
         GameObject.Find("Camera").GetComponent<CameraTravel>().Activate(final_staticPos.position, 0.3f, current_position, -8);
         spfx.SmokeBomb();
         AudioManager.PlaySound("StaticLight");
-        transform.position = new Vector3(0, 0, -100);
         DeathCoordinate = final_staticPos.position;
+        transform.position = new Vector3(0, 0, -100);
 
 		Invoke ("OpenGameOverMenu", 0.75f);
     }
