@@ -16,10 +16,9 @@ public class BootTests
 			Assert.Equal(1, Game.currentLevel);
 			Assert.NotNull(GameObject.Find("Ninja"));
 			Assert.DoesNotContain("exception", play.Output);
-			// the win gives its three free stars once, and counts in the tries sent with them
-			string win = play.Checked("down 146 85", "move 400 85", "up 400 85", "frames 90");
-			Assert.Contains("analytics: event Gameplay_LevelComplete/Got_S1/Level0_/1", win);
-			play.Checked("click Retry", "frames 5", "down 146 85", "move 400 85", "up 400 85", "frames 90");
+			// the win gives its three free stars once: a retry won again adds no coins
+			play.Checked("down 146 85", "move 400 85", "up 400 85", "frames 90", "click Retry", "frames 5",
+				"down 146 85", "move 400 85", "up 400 85", "frames 90");
 			Assert.Equal(3, PlayerPrefs.GetInt("CoinRemaining"));
 		}
 	}

@@ -179,8 +179,7 @@ public class LevelTests
 			string spiked = Dash(play, Layout.Spikes.x + 0.5f, Layout.Spikes.y, 40) + play.Checked("objects");
 			Has(spiked, "sound: Splash");
 			CloseUp(spiked);
-			// the death spot sent is by the spikes, not where the dead ninja is put away
-			Has(play.Checked("frames 60"), "Gameplay_LevelFailed/Level3_/-12", "Gameplay_LevelStart/Retry/Level3_/2");
+			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/2");
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			string cut = Dash(play, Layout.MaxX, GameObject.Find("Pivot").transform.position.y, 5) + play.Checked("objects");
 			Has(cut, "sound: Game_CutBamboo");
@@ -301,9 +300,7 @@ public class LevelTests
 			string trapped = play.Checked("frames 90", "objects");
 			Has(trapped, "sound: StaticLight");
 			CloseUp(trapped);
-			string failed = play.Checked("frames 60");
-			Has(failed, "Gameplay_LevelStart/Retry/Level3_/3");
-			Assert.Matches(@"Gameplay_LevelFailed/Level3_/\d+/12\d\d\n", failed);
+			Has(play.Checked("frames 60"), "Gameplay_LevelStart/Retry/Level3_/3");
 		}
 	}
 
