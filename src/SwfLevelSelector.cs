@@ -954,7 +954,11 @@ public class SwfLevelSelector {
 			mcUnlockStar1.gotoAndStop(1);
 		}
 		else {
-			mcTile.gotoAndStop( "Up" );
+			string sTag = "Up";
+			if( lb.ButtonLocked == true ) {
+				sTag = "Locked" + sTag;
+			}
+			mcTile.gotoAndStop( sTag );
 			if(lb.IsBonus) {
 			MovieClip mcBg = mcTile.getChildByName("bg") as MovieClip;
 			MovieClip mcFlare = mcBg.getChildByName("flare") as MovieClip;
@@ -1902,7 +1906,7 @@ public class SwfLevelSelector {
 			return;
 		}
 
-		if( lb.ButtonState == 0 ) {
+		if( ( lb.ButtonState == 0 ) && ( lb.ButtonLocked == false ) ) {
 			Game.currentLevel = lb.LevelID;
 
 

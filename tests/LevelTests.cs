@@ -10,10 +10,10 @@ public class LevelTests
 	const string Level = "LevelStandard(Clone)/", Ninja = Level + "Ninja", Halo = "/LightHalo/LightZoneDeath";
 	static readonly Vector3 StaticLight = Layout.EnemyStatic + new Vector3(Layout.LightAhead, 0, 0);
 
-	// A later start that opens tile Level03 (level 4, standard) once the splash is gone.
+	// A later start that opens tile Level03 (level 4, standard, unlocked) once the splash is gone.
 	static Play Open()
 	{
-		Play play = new Play("PlayedOnce=1");
+		Play play = new Play("PlayedOnce=1", "Level3_Status=1");
 		play.Checked("frames 50", "click Chapter1", "click Level03", "frames 2");
 		return play;
 	}
@@ -297,6 +297,8 @@ public class LevelTests
 			Dash(play, Layout.Ninja.x, Layout.MaxY, 20);
 			float top = Layout.TrapWall.y + Layout.TrapWallSize.y / 2;
 			Assert.Equal(Layout.TrapWall.x + 0.5f, At(Dash(play, Layout.TrapWall.x + 0.5f, top, 15) + play.Checked("objects"), Ninja).x, 1);
+			// a press let go close to her is no dash, and leaves her open to the trap
+			Dash(play, Layout.TrapWall.x + 1, top + 1, 1);
 			string trapped = play.Checked("frames 90", "objects");
 			Has(trapped, "sound: StaticLight");
 			CloseUp(trapped);

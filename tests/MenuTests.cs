@@ -39,6 +39,7 @@ public class MenuTests
 			string screen = Host.Screen();
 			Assert.Contains("Level00 [Up]\n    Star1 [empty]\n    Star2 [empty]\n    Star3 [empty]\n", screen);
 			Assert.Contains("Level01 [Up]\n    Star1 [gold]\n    Star2 [gold]\n    Star3 [empty]\n", screen);
+			Assert.Contains("Level03 [LockedUp]", screen);
 			Assert.Contains("txt \"1\"\n", screen);
 			Assert.Contains("txt \"12\"\n", screen);
 			Assert.Contains("txt \"B1\"\n", screen);
@@ -96,7 +97,11 @@ public class MenuTests
 		}
 		using (Play play = Later("PlayedOnce=1"))
 		{
-			Run(play, ref log, "click Chapter1", "click Level00");
+			// a locked tile shows its lock and loads nothing
+			Run(play, ref log, "click Chapter1", "click Level05");
+			Assert.Contains("Level05 [LockedUp]", Host.Screen());
+			Assert.Null(GameObject.Find("Ninja"));
+			Run(play, ref log, "click Level00");
 			Assert.Contains("analytics: screen Intro_Replay_Start", log);
 			Assert.StartsWith("Intro", Host.Screen());
 			Run(play, ref log, "click SkipBtn");

@@ -1,15 +1,19 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // In a level and after it (SwfInGame, SwfLevelCompleted, the bonus level, audio, lights and camera), from a later start.
 public class ResultsTests
 {
-	// A later start that opens a tile of chapter 1 (Level02 = level 3, BLevel01 = bonus 2).
+	// A later start that opens a tile of chapter 1 (Level02 = level 3, BLevel01 = bonus 2), unlocked: a level by its
+	// status, a bonus by the win of the fourth level before it.
 	static Play Open(string tile, params string[] prefs)
 	{
-		Play play = new Play(prefs.Length > 0 ? prefs : new[] { "PlayedOnce=1" });
+		int n = int.Parse(tile.Substring(tile.Length - 2));
+		string unlock = tile[0] == 'B' ? "Level" + (4 * n + 3) + "_Status=2" : "Level" + n + "_Status=1";
+		Play play = new Play((prefs.Length > 0 ? prefs : new[] { "PlayedOnce=1" }).Concat(new[] { unlock }).ToArray());
 		Assert.DoesNotContain("exception", play.Output);
 		play.Checked("frames 50", "click Chapter1", "click " + tile, "frames 5");
 		return play;
@@ -113,7 +117,7 @@ public class ResultsTests
 	[Fact]
 	public void Level2ShowsTheTutorialAndBonus1TheBonusTutorialUntilOk()
 	{
-		using (Play play = Open("Level01"))
+		using (Play play = Open("Level01", "PlayedOnce=1", "Level3_Status=2"))
 		{
 			string screen = Host.Screen();
 			Assert.Contains("TutorialNormal\n  Banner1", screen);
@@ -308,7 +312,7 @@ public class ResultsTests
 	[Fact]
 	public void TheLanternTurnsAndTheCameraFramesTheLevelAndFadesItsFlash()
 	{
-		using (Play play = new Play("PlayedOnce=1"))
+		using (Play play = new Play("PlayedOnce=1", "Level2_Status=1"))
 		{
 			Screen.width = 1280;
 			Screen.height = 800;
@@ -327,7 +331,7 @@ public class ResultsTests
 			Assert.True((now - was).magnitude > 0.5f);
 			Assert.Equal(Layout.LightBelow, now.magnitude, 2);
 		}
-		using (Play play = new Play("PlayedOnce=1"))
+		using (Play play = new Play("PlayedOnce=1", "Level2_Status=1"))
 		{
 			Screen.width = 1280;
 			Screen.height = 720;

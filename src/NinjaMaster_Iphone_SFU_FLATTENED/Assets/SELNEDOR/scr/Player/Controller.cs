@@ -476,7 +476,7 @@ public class Controller : MonoBehaviour {
 				
 				PathRayCastManager(direction);
 				isFirstClick = false;
-				_ninja.collider.enabled = false;
+				_ninja.collider.enabled = !moving;
 				
 				_lineRenderer.enabled = false;
 				_lineRenderer.SetPosition(0, Vector3.zero);
