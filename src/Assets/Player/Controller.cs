@@ -254,18 +254,17 @@ public class Controller : MonoBehaviour {
 				
 				Vector3 cur;
 				
-				float ilDistance = 999;
+				float enemyHitDistance = 999;
 				RaycastHit[] hits = Physics.RaycastAll (start, direction, 50f);
-				float bestLightZoneHit = 999, spikeHit = 999, bounceHit_distance;
+				float bestLightZoneHit = 999, lanternDistance = 999, bounceHit_distance;
 
                 bounceHit_distance = 999;
 				Vector3 endMushroom = new Vector3();
 				Vector3 beginMushroom = new Vector3();
 				GameObject bounceObj = null;
-				float whereShouldBeReflected = 999;
-                Vector3 wallColor = Vector3.zero;
+				float wallHitDistance = 999;
+                Vector3 aimLineEnd = Vector3.zero;
 
-				int EnemyCpt = Game.NbEnemyAlive();
 				enemyPos.Clear();
 
 				if(Vector3.Distance(startVector, endVector) > minDragDistance) {
@@ -273,11 +272,11 @@ public class Controller : MonoBehaviour {
                     {
                         if (hits[i].collider.CompareTag("Wall"))
                         {
-                            if (hits[i].distance < whereShouldBeReflected && hits[i].distance < bounceHit_distance)
+                            if (hits[i].distance < wallHitDistance && hits[i].distance < bounceHit_distance)
                             {
-                                whereShouldBeReflected = hits[i].distance;
+                                wallHitDistance = hits[i].distance;
                                 cur = new Vector3(hits[i].point.x, hits[i].point.y, 0);
-                                wallColor = cur;
+                                aimLineEnd = cur;
                             }
                         }
                         else if (hits[i].collider.CompareTag("LightZone") && hits[i].collider.enabled)
@@ -306,9 +305,9 @@ public class Controller : MonoBehaviour {
                         else if (hits[i].collider.CompareTag("Enemy"))
                         {
                             enemyPos.Add(hits[i].distance);
-                            if (hits[i].distance < ilDistance)
+                            if (hits[i].distance < enemyHitDistance)
                             {
-                                ilDistance = hits[i].distance;
+                                enemyHitDistance = hits[i].distance;
                             }
                         }
                         else if (hits[i].collider.CompareTag("BouncingWall"))
@@ -319,14 +318,14 @@ public class Controller : MonoBehaviour {
                                 bounceHit = cur;
                             }
 
-                            if (hits[i].distance < whereShouldBeReflected && hits[i].distance < bounceHit_distance)
+                            if (hits[i].distance < wallHitDistance && hits[i].distance < bounceHit_distance)
                             {
                                 bounceHit_distance = hits[i].distance;
 
                                 float d0 = Vector3.Distance(start, cur);
                                 float d1 = Vector3.Distance(start, bounceHit);
 
-                                wallColor = cur;
+                                aimLineEnd = cur;
 
                                 if (d0 <= d1)
                                 {
@@ -341,20 +340,20 @@ public class Controller : MonoBehaviour {
                         }
                         else if (hits[i].collider.CompareTag("Poteau"))
                         {
-                            if (hits[i].distance < ilDistance)
+                            if (hits[i].distance < enemyHitDistance)
                             {
-                                ilDistance = hits[i].distance;
+                                enemyHitDistance = hits[i].distance;
                             }
                         }
                         else if (hits[i].collider.CompareTag("SpikeWall"))
                         {
                             if (hits[i].collider.gameObject.name == "Light")
                             {
-                                spikeHit = Vector3.Distance(_ninjaPivot.position, hits[i].transform.parent.FindChild("LanternAndLight").transform.position);
+                                lanternDistance = Vector3.Distance(_ninjaPivot.position, hits[i].transform.parent.FindChild("LanternAndLight").transform.position);
                                 cur = new Vector3(hits[i].point.x, hits[i].point.y, 0);
                                 if (Vector3.Distance(start, cur) < best)
                                 {
-                                    if (hits[i].distance < spikeHit)
+                                    if (hits[i].distance < lanternDistance)
                                     {
                                         // we want a spike itself
                                         if (hits[i].distance < bestLightZoneHit)
@@ -365,9 +364,9 @@ public class Controller : MonoBehaviour {
                                     else
                                     {
                                         // we want a enemy instead
-                                        if (hits[i].distance < ilDistance)
+                                        if (hits[i].distance < enemyHitDistance)
                                         {
-                                            ilDistance = hits[i].distance;
+                                            enemyHitDistance = hits[i].distance;
                                         }
                                     }
                                 }
@@ -410,9 +409,9 @@ public class Controller : MonoBehaviour {
 					
 					_lineRenderer.enabled = true;
 					_lineRenderer.SetPosition(0, start);
-					_lineRenderer.SetPosition(1, wallColor);
+					_lineRenderer.SetPosition(1, aimLineEnd);
 
-                    bool bestLZHWithEnemyComputation = bestLightZoneHit <= bounceHit_distance && bestLightZoneHit <= whereShouldBeReflected;
+                    bool bestLZHWithEnemyComputation = bestLightZoneHit <= bounceHit_distance && bestLightZoneHit <= wallHitDistance;
 
                     if (bestLZHWithEnemyComputation && enemyPos.Count == Game.NbEnemyAlive() && Game.currentLevelType != Game.LevelType.Bonus)
                     {
@@ -429,11 +428,11 @@ public class Controller : MonoBehaviour {
 						colorLineRenderer = Color.red;
 						colorLineRenderer_b = Color.red;
                         colorLineRenderer_b.a = 0;
-					} else if(ilDistance <= whereShouldBeReflected && ilDistance <= bounceHit_distance){
+					} else if(enemyHitDistance <= wallHitDistance && enemyHitDistance <= bounceHit_distance){
 						colorLineRenderer = Color.green;
 						colorLineRenderer_b = Color.green;
 						colorLineRenderer_b.a = 0;
-					} else if(bounceHit_distance <= whereShouldBeReflected){
+					} else if(bounceHit_distance <= wallHitDistance){
 						colorLineRenderer = Color.yellow;
 						colorLineRenderer_b = Color.yellow;
 						colorLineRenderer_b.a = 0.5f;
@@ -441,7 +440,7 @@ public class Controller : MonoBehaviour {
 					
 					_lineRenderer.SetColors(colorLineRenderer, colorLineRenderer_b);
 					
-					if(!bestLZHWithEnemyComputation && bounceHit_distance <= whereShouldBeReflected){
+					if(!bestLZHWithEnemyComputation && bounceHit_distance <= wallHitDistance){
 						colorLineRenderer = Color.yellow;
 						colorLineRenderer_b = Color.yellow;
 						colorLineRenderer_b.a = 0;
@@ -571,8 +570,7 @@ public class Controller : MonoBehaviour {
         {
             if (!got_Kicked)
             {
-                Vector3 playerPosition = final_lightPos.position - (rigidbody.transform.position);
-                Vector3 goToDirection = playerPosition;
+                Vector3 goToDirection = final_lightPos.position - (rigidbody.transform.position);
                 float step = 0.02f;
                 Quaternion goToEuler;
                 if (current_position == "Top")
@@ -791,7 +789,7 @@ public class Controller : MonoBehaviour {
         {
 			
 			if(timeForTeleport > DELAY_BEFORE_TELEPORT){
-				spfx.JumpStart(5 - teleportCheckpoints.Count, 1f);
+				spfx.JumpStart(NUMBER_CHECKPOINTS_TELEPORT - teleportCheckpoints.Count, 1f);
                 if (teleportCheckpoints.Count == 0)
                 {
                     return;
@@ -994,7 +992,7 @@ public class Controller : MonoBehaviour {
 			bool stop = false;
 			bool stopMushroom = false;
 			cptForDebug = 0;
-			float jumpDistance = 0;
+			float lanternDistance = 0;
             Vector3 _Ninja4Ray = new Vector3(_ninjaPivot.position.x, _ninjaPivot.position.y, 0);
 			
             while (!stop){
@@ -1110,14 +1108,14 @@ public class Controller : MonoBehaviour {
                         stopMushroom = true;
                         SwfCameraManager.Instance.PlaySound("Game_CutBamboo");
 
-                        Transform poteau, lterch;
+                        Transform poteau, lantern;
                         if (rayEnemyHit.collider.transform.name == "Poteau")
                         {
                             poteau = rayEnemyHit.transform;
                             poteau.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
-                            lterch = rayEnemyHit.collider.transform.parent.FindChild("LanternAndLight").FindChild("LanternAndLight");
-                            lterch.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+                            lantern = rayEnemyHit.collider.transform.parent.FindChild("LanternAndLight").FindChild("LanternAndLight");
+                            lantern.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
                             MovingObject mObj = rayEnemyHit.collider.transform.parent.GetComponent<MovingObject>();
                             if (mObj != null)
@@ -1150,8 +1148,8 @@ public class Controller : MonoBehaviour {
                         }
                         else if(rayEnemyHit.collider.transform.name == "LanternAndLight")
                         {
-                            lterch = rayEnemyHit.collider.transform;
-                            lterch.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+                            lantern = rayEnemyHit.collider.transform;
+                            lantern.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
                             poteau = rayEnemyHit.transform.parent.parent.FindChild("Poteau");
                             poteau.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
@@ -1243,8 +1241,8 @@ public class Controller : MonoBehaviour {
                     {
                         if (rayEnemyHit.transform.name == "Light")
                         {
-                            jumpDistance = Vector3.Distance(_ninjaPivot.position, rayEnemyHit.transform.parent.FindChild("LanternAndLight").transform.position);
-                            if (rayEnemyHit.distance < jumpDistance || !stopMushroom)
+                            lanternDistance = Vector3.Distance(_ninjaPivot.position, rayEnemyHit.transform.parent.FindChild("LanternAndLight").transform.position);
+                            if (rayEnemyHit.distance < lanternDistance || !stopMushroom)
                             {
                                 rayEnemyHit.transform.parent.GetComponent<LightManager>().rotateSpeed = 0;
                                 rayEnemyHit.transform.parent.GetComponent<LightManager>().movingSpeed = 0;
@@ -1358,13 +1356,13 @@ public class Controller : MonoBehaviour {
 		final_enemy = enemy.transform.GetComponent<Enemy>();
         if (enemy.transform.GetComponent<EnemyPatrolShark>())
         {
-            Transform espine = enemy.transform.FindChild("bone_Root").FindChild("bone_Spine1").FindChild("bone_Spine2").FindChild("bone_Head");
-            final_enemyPos = espine.position;
+            Transform head = enemy.transform.FindChild("bone_Root").FindChild("bone_Spine1").FindChild("bone_Spine2").FindChild("bone_Head");
+            final_enemyPos = head.position;
         }
         else
         {
-            Transform espine = enemy.transform.FindChild("bone_Spine1").FindChild("bone_Spine2").FindChild("bone_Head");
-            final_enemyPos = espine.position;
+            Transform head = enemy.transform.FindChild("bone_Spine1").FindChild("bone_Spine2").FindChild("bone_Head");
+            final_enemyPos = head.position;
         }
 		if(nb_Enemy == 1){
 			final_kill = true;
