@@ -331,8 +331,7 @@ public class SwfInGame
 		
 		 
 		mStage.addChild(ClipTutorial);
-		MovieClipOverlayCameraBehaviour tutorialComponent= SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>();
-		tutorialComponent.useAccurateTiming				= false;
+		SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>().useAccurateTiming				= false;
 		IsInTutorial					= true;
 		
 		
@@ -535,10 +534,10 @@ public class SwfInGame
 		}
 		else
 		{
-			int col 							= Game.currentLevel;
-			if(col > 60)
-				col 							-= 60;
-			levelText.text						= col.ToString();
+			int levelNumber 							= Game.currentLevel;
+			if(levelNumber > 60)
+				levelNumber 							-= 60;
+			levelText.text						= levelNumber.ToString();
 		}
 		 
 		
@@ -557,37 +556,37 @@ public class SwfInGame
 		string targetID 						= (Game.currentLevel-1).ToString();
 		if(Game.currentLevelType == Game.LevelType.Bonus)
 			targetID							+= "B";
-		string Target							= "Level"+targetID+"_";
-		PlayerPrefs.SetInt(Target+"Played", 	1);
-		int object1 							= PlayerPrefs.GetInt(Target+"S1", 0);
-		int object2 							= PlayerPrefs.GetInt(Target+"S2", 0);
-		int object3 							= PlayerPrefs.GetInt(Target+"S3", 0);
-		if(object1 == 1)
+		string levelKey							= "Level"+targetID+"_";
+		PlayerPrefs.SetInt(levelKey+"Played", 	1);
+		int star1 							= PlayerPrefs.GetInt(levelKey+"S1", 0);
+		int star2 							= PlayerPrefs.GetInt(levelKey+"S2", 0);
+		int star3 							= PlayerPrefs.GetInt(levelKey+"S3", 0);
+		if(star1 == 1)
 			UpdateShuriIcon(1, Game.ObjectiveIconStatus.Gold);
-		if(object1 == 0)
+		if(star1 == 0)
 			UpdateShuriIcon(1, Game.ObjectiveIconStatus.Off);
 		
-		if(object2 == 1)
+		if(star2 == 1)
 			UpdateShuriIcon(2, Game.ObjectiveIconStatus.Gold);
-		if(object2 == 0)
+		if(star2 == 0)
 			UpdateShuriIcon(2, Game.ObjectiveIconStatus.Off);
 		
-		if(object3 == 1)
+		if(star3 == 1)
 			UpdateShuriIcon(3, Game.ObjectiveIconStatus.Gold);
-		if(object3 == 0)
+		if(star3 == 0)
 			UpdateShuriIcon(3, Game.ObjectiveIconStatus.Off);
 			
-		int orphan								 = PlayerPrefs.GetInt(Target+"_Orphan1", 0);
+		int orphan								 = PlayerPrefs.GetInt(levelKey+"_Orphan1", 0);
 		PeoplePicked							+= orphan;
 		BronzeOrphanPicked						= (orphan == 1);
 		BronzeOrphanPickedAlready				= false;
 		
-		orphan									= PlayerPrefs.GetInt(Target+"_Orphan2", 0);
+		orphan									= PlayerPrefs.GetInt(levelKey+"_Orphan2", 0);
 		PeoplePicked							+= orphan;
 		SilverOrphanPicked						= (orphan == 1);
 		SilverOrphanPickedAlready				= false;
 		
-		orphan									= PlayerPrefs.GetInt(Target+"_Orphan3", 0);
+		orphan									= PlayerPrefs.GetInt(levelKey+"_Orphan3", 0);
 		PeoplePicked							+= orphan;
 		GoldOrphanPicked						= (orphan == 1); 
 		GoldOrphanPickedAlready					= false;
@@ -808,8 +807,7 @@ public class SwfInGame
 			CrossPromo.SetActive(false);
 		
 		SwfCameraManager.Instance.PlaySound("ClickBack");
-		MovieClipOverlayCameraBehaviour tutorialComponent= SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>();
-		tutorialComponent.useAccurateTiming				= true;
+		SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>().useAccurateTiming				= true;
 		ClipTutorial.Kill();
 		if(mFirstTimeTuto)
 		{
@@ -850,8 +848,7 @@ public class SwfInGame
 				SwfCameraManager.Instance.audio.Stop();
 				SwfCameraManager.Instance.audio.Play();
 			}
-			MovieClipOverlayCameraBehaviour tutorialComponent= SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>();
-			tutorialComponent.useAccurateTiming				= true;
+			SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>().useAccurateTiming				= true;
 			ClipTutorial.Kill();
 			IsInTutorial									= false;
 			
@@ -894,8 +891,7 @@ public class SwfInGame
 		}
 		else if(c == _Btn_CloseTuto)
 		{
-			MovieClipOverlayCameraBehaviour tutorialComponent= SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>();
-			tutorialComponent.useAccurateTiming				= true;
+			SwfCameraManager.Instance.GetComponent<MovieClipOverlayCameraBehaviour>().useAccurateTiming				= true;
 			ClipTutorial.Kill();
 			SwfCameraManager.Instance.PlaySound("ClickBack");
 			IsInTutorial									= false;
@@ -1272,8 +1268,7 @@ public class SwfInGame
 		if(HasTimeEnded == false)
 			LatestValidTime								= Time.time;
 		
-		int delta										= UpdateTimeInternal();
-		TimeElapsed										= delta;
+		TimeElapsed										= UpdateTimeInternal();
 		
 		if(Game.currentLevelType == Game.LevelType.Intro && SwfCameraManager.InGame.IsInTutorial)
 		{
@@ -1319,7 +1314,7 @@ public class SwfInGame
 		float maxTime										= BonusEmiter.MaxTime*1000;
 		float delta											= (maxTime - (TimeElapsed));
 		int seconds 										= (int)(delta/1000);
-		int centiseconds 									= (int)(Mathf.Abs((int)(delta % 1000)/10));
+		int centiseconds 									= Mathf.Abs((int)(delta % 1000)/10);
 		
 		string finalString									= string.Empty;
 		
@@ -1346,7 +1341,7 @@ public class SwfInGame
 		
 		float delta											= _targetTimeGold - (TimeElapsed);
 		int seconds 										= (int)(delta/1000);
-		int centiseconds 									= (int)Mathf.Abs((int)(delta % 1000)/10);
+		int centiseconds 									= Mathf.Abs((int)(delta % 1000)/10);
 		
 		if(!IsTimeOver && delta < 0)
 		{
