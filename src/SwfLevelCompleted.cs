@@ -378,21 +378,21 @@ public class SwfLevelCompleted
 	void ProcessAnalytics(string LevelKey)
 	{
 		// Score for total try
-		if(_oldSaveS1 == 0)
+		if(_oldSaveS1 == SCORE_STATUS_NONE)
 		{
 			int levelTotalTry1 = PlayerPrefs.GetInt(LevelKey+"T1",0);
 			levelTotalTry1++;
 			PlayerPrefs.SetInt(LevelKey+"T1",levelTotalTry1);
 		}
 		
-		if(_oldSaveS2 == 0)
+		if(_oldSaveS2 == SCORE_STATUS_NONE)
 		{
 			int levelTotalTry2 = PlayerPrefs.GetInt(LevelKey+"T2",0);
 			levelTotalTry2++;
 			PlayerPrefs.SetInt(LevelKey+"T2",levelTotalTry2);
 		}
 		
-		if(_oldSaveS3 == 0)
+		if(_oldSaveS3 == SCORE_STATUS_NONE)
 		{
 			int levelTotalTry3 = PlayerPrefs.GetInt(LevelKey+"T3",0);
 			levelTotalTry3++;
@@ -406,29 +406,29 @@ public class SwfLevelCompleted
 			PlayerPrefs.SetInt(LevelKey+"TTSent",1);
 		}
 		
-		int upgrade = 0;
+		int tries = 0;
 		if(BonusScoreUpgrade == 1)
 		{
-			upgrade = PlayerPrefs.GetInt(LevelKey+"T1",0);
-			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_SB", LevelKey, upgrade );
+			tries = PlayerPrefs.GetInt(LevelKey+"T1",0);
+			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_SB", LevelKey, tries );
 		}
 		
 		if(CollectableScoreUpgrade == 1)
 		{
-			upgrade = PlayerPrefs.GetInt(LevelKey+"T1",0);
-			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S1", LevelKey, upgrade );
+			tries = PlayerPrefs.GetInt(LevelKey+"T1",0);
+			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S1", LevelKey, tries );
 		}
 		
 		if(MoveScoreUpgrade == 1)
 		{
-			upgrade = PlayerPrefs.GetInt(LevelKey+"T2",0);
-			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S2", LevelKey, upgrade );
+			tries = PlayerPrefs.GetInt(LevelKey+"T2",0);
+			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S2", LevelKey, tries );
 		}
 		
 		if(TimeScoreUpgrade == 1)
 		{
-			upgrade = PlayerPrefs.GetInt(LevelKey+"T3",0);
-			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S3", LevelKey, upgrade );
+			tries = PlayerPrefs.GetInt(LevelKey+"T3",0);
+			GoogleUniversalAnalytics.Instance.sendEventHit("Gameplay_LevelComplete","Got_S3", LevelKey, tries );
 		}
 
 		// Send finish score
@@ -1159,7 +1159,7 @@ public class SwfLevelCompleted
 			_Coin1.y -= (startPos.y - endCoinPos.y) * Coin1MoveCounter / COIN_MOVE_TIME;
 			Coin1MoveCounter += COIN_MOVE_SPEED * Time.deltaTime;
 			
-			if(Mathf.Abs(endCoinPos.x - startPos.x) < COIN_MOVE_TIME_SHORTER)
+			if(Mathf.Abs(endCoinPos.x - startPos.x) < COIN_ARRIVAL_DISTANCE)
 			{
 				_Coin1.stopAll();
 				_Coin1.gotoAndStop(1);
@@ -1233,7 +1233,7 @@ public class SwfLevelCompleted
 			_Coin3.y -= (startPos.y - endCoinPos.y) * Coin3MoveCounter / COIN_MOVE_TIME;
 			Coin3MoveCounter += COIN_MOVE_SPEED * Time.deltaTime;
 			
-			if(Mathf.Abs(endCoinPos.x - startPos.x) < COIN_MOVE_TIME_SHORTER)
+			if(Mathf.Abs(endCoinPos.x - startPos.x) < COIN_ARRIVAL_DISTANCE)
 			{
 				_Coin3.visible = false;
 				_Coin3.stopAll();
@@ -1281,7 +1281,7 @@ public class SwfLevelCompleted
 		coin.x -= (startPos.x - dest.x) * Coin2MoveCounter / COIN_MOVE_TIME;
 		coin.y -= (startPos.y - dest.y) * Coin2MoveCounter / COIN_MOVE_TIME;
 		
-		if(Mathf.Abs(dest.x - startPos.x) < COIN_MOVE_TIME_SHORTER)
+		if(Mathf.Abs(dest.x - startPos.x) < COIN_ARRIVAL_DISTANCE)
 		{
 			coin.stopAll();
 			coin.gotoAndStop(1);
@@ -1342,7 +1342,7 @@ public class SwfLevelCompleted
 	public bool IsStarted = false;
 	
 	const float COIN_MOVE_TIME = 1f;
-	const float COIN_MOVE_TIME_SHORTER = 3f;
+	const float COIN_ARRIVAL_DISTANCE = 3f;
 	const float COIN_MOVE_SPEED = 1f;
 	
 	int _oldSaveS1 = 0;

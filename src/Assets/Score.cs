@@ -29,7 +29,7 @@ public class Score {
         if (timeTaken > 99999) {
             timeTaken = 99999;
         }
-        int min = timeTaken / 1000;
+        int seconds = timeTaken / 1000;
         int ms = timeTaken % 1000;
 
         //Enemies kill score
@@ -39,22 +39,22 @@ public class Score {
         maxComboForMenu = maxCombo;
 
         //Time Score
-        if (min < 20) {
-            timeScore = (20 - min) * 6000 + 60000;
+        if (seconds < 20) {
+            timeScore = (20 - seconds) * 6000 + 60000;
             if (ms > 0) {
                 timeScore += (1000 - ms) * 6;
             }
-        } else if (min < 40) {
-            timeScore = (40 - min) * 2000 + 20000;
+        } else if (seconds < 40) {
+            timeScore = (40 - seconds) * 2000 + 20000;
             if (ms > 0) {
                 timeScore += (1000 - ms) * 2;
             }
-        } else if (min < 61) {
-            timeScore = (60 - min) * 500 + 10000;
+        } else if (seconds < 61) {
+            timeScore = (60 - seconds) * 500 + 10000;
             if (ms > 0) {
                 timeScore += (1000 - ms) / 2;
             }
-        } else if (min < 98) {
+        } else if (seconds < 98) {
             timeScore = 10000;
         } else {
             timeScore = 0;
