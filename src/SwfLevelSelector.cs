@@ -196,7 +196,7 @@ public class SwfLevelSelector {
 		MovieClipUtils.NoMouse( ClipMetaOrphanFX );
 		ClipMetaOrphanFX.stopAll();
 		ClipMetaOrphanFX.gotoAndStop( 2 );
-		( ClipMetaOrphanFX.getChildByName( "head" ) as MovieClip ).addFrameScript( ( ClipMetaOrphanFX.getChildByName( "head" ) as MovieClip ).getFrameLabel( "stop" ), Stop ); ;
+		( ClipMetaOrphanFX.getChildByName( "head" ) as MovieClip ).addFrameScript( ( ClipMetaOrphanFX.getChildByName( "head" ) as MovieClip ).getFrameLabel( "stop" ), Stop );
 		mcClipMetaRepairFX = ClipMetaOrphanFX.getChildAt( 0 ) as MovieClip;
 		mcClipMetaRepairFX.addFrameScript( mcClipMetaRepairFX.getFrameLabel( "stop" ), OrphanFXStep1 );
 		ClipMetaOrphanFX.gotoAndStop( 4 );
@@ -274,13 +274,13 @@ public class SwfLevelSelector {
 		ClipLevelSelectorPageListing = new MovieClip( "swf/NG_UI_LevelSelector.swf:PageListing" );
 		MovieClipUtils.NoMouse( ClipLevelSelectorPageListing );
 		ClipLevelSelectorPageListing.stopAll();
-		MovieClip Page1 = ClipLevelSelectorPageListing.getChildByName( "PageList" ) as MovieClip;
-		Page1.gotoAndStop( 1 );
+		MovieClip mcPageList = ClipLevelSelectorPageListing.getChildByName( "PageList" ) as MovieClip;
+		mcPageList.gotoAndStop( 1 );
 
 		// LOAD PAGE 1 AND PAGE2
 		ClipLevelSelectorPageA = new MovieClip( "swf/NG_UI_LevelSelector.swf:LevelList" );
 		ClipLevelSelectorPageA.stopAll();
-		ClipLevelSelectorPageB = new MovieClip( "swf/NG_UI_LevelSelector.swf:LevelList" ); ;
+		ClipLevelSelectorPageB = new MovieClip( "swf/NG_UI_LevelSelector.swf:LevelList" );
 		ClipLevelSelectorPageB.stopAll();
 		CurrentTileList = ClipLevelSelectorPageA;
 		PreviousTileList = ClipLevelSelectorPageB;
@@ -294,8 +294,8 @@ public class SwfLevelSelector {
 		VideoB.mouseChildrenEnabled = false;
 
 		MovieClipUtils.SetPosition( ClipLevelSelectorPageA, SpriteAlignment.Center );
-		ClipLevelSelectorPageB.x = (float)MovieClipUtils.ScreenWidthScaled + (float)MovieClipUtils.ScreenWidthScaled / 2f;
-		ClipLevelSelectorPageB.y = (float)MovieClipUtils.ScreenHeightScaled / 2f;
+		ClipLevelSelectorPageB.x = MovieClipUtils.ScreenWidthScaled + MovieClipUtils.ScreenWidthScaled / 2f;
+		ClipLevelSelectorPageB.y = MovieClipUtils.ScreenHeightScaled / 2f;
 		MovieClipUtils.SetPosition( ClipLevelSelectorPageListing, SpriteAlignment.Center );
 
 		ClipPromoPopup = new MovieClip( "swf/NG_UI_LevelSelector.swf:PromoPopup" );
@@ -427,12 +427,11 @@ public class SwfLevelSelector {
 			Debug.Log( "failed: " + id + "Btn" );
 		}
 
-		MovieClip mcBuild2 = mcBuild;
-		mcBuild2 = ClipMeta.getChildByName( id ) as MovieClip;
-		if( mcBuild2 != null ) {
-			mcBuild2.mouseEnabled = false;
-			mcBuild2.mouseChildrenEnabled = false;
-			return mcBuild2;
+		MovieClip mcBuilding = ClipMeta.getChildByName( id ) as MovieClip;
+		if( mcBuilding != null ) {
+			mcBuilding.mouseEnabled = false;
+			mcBuilding.mouseChildrenEnabled = false;
+			return mcBuilding;
 		} else
 			return null;
 	}
@@ -448,8 +447,7 @@ public class SwfLevelSelector {
 			if( mc == null )
 				break;
 
-			MovieClip mcBuild3 = mc.getChildAt( 0 ) as MovieClip;
-			TryAddingFX( mcBuild3 );
+			TryAddingFX( mc.getChildAt( 0 ) as MovieClip );
 		}
 	}
 
@@ -709,8 +707,7 @@ public class SwfLevelSelector {
 		SwfCameraManager.Instance.PlaySound( "ClickFront" );
 		ClipMetaRepair.visible = true;
 		IsRepairPopupOpened = true;
-		MetaBalance.Building building = aBuilding.userData as MetaBalance.Building;
-		CurrentBuilding = building;
+		CurrentBuilding = aBuilding.userData as MetaBalance.Building;
 		GoogleUniversalAnalytics.Instance.sendAppScreenHit( "Meta_Repair_" + CurrentBuilding.BuildingID );
 		UpdateRepairPopupInfo();
 
@@ -1564,8 +1561,7 @@ public class SwfLevelSelector {
 			return;
 		}
 
-		string markUrl = string.Empty;
-		markUrl = "http://play.google.com/store/apps/details?id=com.garrarel.RunAndGun";
+		string markUrl = "http://play.google.com/store/apps/details?id=com.garrarel.RunAndGun";
 		GoogleUniversalAnalytics.Instance.sendEventHit( "CrossPromo", "RNG_Download" );
 		GoogleUniversalAnalytics.Instance.sendAppScreenHit( "CrossPromo_Download_RnG" );
 
@@ -2059,15 +2055,14 @@ public class SwfLevelSelector {
 
 		// Parallax movement
 		if( IsScrollingMap ) {
-			float MinLockMoveAssist = ( Input.mousePosition.x - MapFingerX_Down );
+			float fingerMoveX = ( Input.mousePosition.x - MapFingerX_Down );
 
-			float mLockMove = MapPositionL3X_Down + MinLockMoveAssist;
+			float mapL3X = MapPositionL3X_Down + fingerMoveX;
 
-			float delta = mLockMove;
-			if( delta > 0 ) {
-				delta = 0;
-			} else if( delta < -683 ) {
-				delta = -683;
+			if( mapL3X > 0 ) {
+				mapL3X = 0;
+			} else if( mapL3X < -683 ) {
+				mapL3X = -683;
 				PlayerPrefs.SetInt( "Scrolled", 1 );
 			} else {
 				float toMove = Input.mousePosition.x - MapCloudX_Down;
@@ -2077,7 +2072,7 @@ public class SwfLevelSelector {
 				ClipMap_Cloud_3.x += toMove;
 				ClipMap_Cloud_4.x += toMove;
 			}
-			ClipLevelSelectorMapL3.x = delta;
+			ClipLevelSelectorMapL3.x = mapL3X;
 			ClipLevelSelectorMapL2.x = ClipLevelSelectorMapL3.x * 0.3f;
 			ClipLevelSelectorMapL1.x = ClipLevelSelectorMapL3.x * 0.05f;
 
@@ -2086,7 +2081,7 @@ public class SwfLevelSelector {
 			// Camera parallax scrolling start
 			if( ClipLevelSelectorMapL3.x < 0 ) {
 				float delta = ( 400f * Time.deltaTime );
-				ClipLevelSelectorMapL3.x += ( 400f * Time.deltaTime );
+				ClipLevelSelectorMapL3.x += delta;
 				ClipMap_Cloud_1.x += delta;
 				ClipMap_Cloud_2.x += delta;
 				ClipMap_Cloud_3.x += delta;
