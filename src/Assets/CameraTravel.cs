@@ -87,7 +87,7 @@ public class CameraTravel : MonoBehaviour {
                     //On cache le leaves.
                     GameObject gameObj = GameObject.Find("LeavesE003");
                     if (gameObj != null) {
-                        ((MeshRenderer)(GameObject.Find("LeavesE003").GetComponent<MeshRenderer>())).enabled = false;
+                        gameObj.GetComponent<MeshRenderer>().enabled = false;
                     }
                 }else if (destination.y < 2.25) {
                     destination.y = 2.25F;

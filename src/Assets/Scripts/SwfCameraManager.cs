@@ -391,10 +391,10 @@ public class SwfCameraManager : MonoBehaviour
 			else if(mStage.numChildren > 1) 
 				mStage.setChildIndex(ClipOutro, mStage.numChildren - 1);
 			
-			float min = ((MovieClipUtils.ScreenHeightScaled)/ (720));	
+			float scale = ((MovieClipUtils.ScreenHeightScaled)/ (720));	
 			
-			ClipOutro.scaleY = min;
-			ClipOutro.scaleX = min;
+			ClipOutro.scaleY = scale;
+			ClipOutro.scaleX = scale;
 			
 			MovieClipUtils.SetPosition(ClipOutro, SpriteAlignment.Center);
 		}
@@ -410,9 +410,9 @@ public class SwfCameraManager : MonoBehaviour
 				MovieClipUtils.SetPosition(ClipSkip, SpriteAlignment.BottomRight);
 			}
 			
-			float min = ((MovieClipUtils.ScreenWidthScaled)/ (1280));	
-			ClipIntro.scaleY = min;
-			ClipIntro.scaleX = min;
+			float scale = ((MovieClipUtils.ScreenWidthScaled)/ (1280));	
+			ClipIntro.scaleY = scale;
+			ClipIntro.scaleX = scale;
 			
 			MovieClipUtils.SetPosition(ClipIntro, SpriteAlignment.Center);
 		}
@@ -578,7 +578,7 @@ public class SwfCameraManager : MonoBehaviour
 		{
 			if(Instance.audio.volume > 0.01f)
 			{
-				Instance.audio.volume = (float)0.99f * Instance.audio.volume;
+				Instance.audio.volume = 0.99f * Instance.audio.volume;
 			}
 			else
 			{
@@ -594,7 +594,7 @@ public class SwfCameraManager : MonoBehaviour
 		{
 			if(Instance.audio.volume < 1.0f)
 			{
-				Instance.audio.volume = ((float)0.99f * Instance.audio.volume) + ((float)0.01f * InitialMusicVolume);
+				Instance.audio.volume = (0.99f * Instance.audio.volume) + (0.01f * InitialMusicVolume);
 			}
 		}
 	}

@@ -37,7 +37,7 @@ public class HaloPosition : MonoBehaviour {
 	public GameObject ColliderAlert;	// centre du collider d'alerte au dessus du trapeze
 	public GameObject ColliderDeath;	// centre du collider de mort au niveau du depart du trapeze
 
-	private float _deltaTime;			// Timer
+	private float _elapsedTime;			// Timer
 	
 	public bool isLightHidden;
 	
@@ -48,7 +48,7 @@ public class HaloPosition : MonoBehaviour {
 	float diminishingSpeed = 1f;
 	
 	void Start () {
-		_deltaTime = 0f;
+		_elapsedTime = 0f;
 		isResting = false;
 		isLightHidden = false;
 		
@@ -74,7 +74,7 @@ public class HaloPosition : MonoBehaviour {
 		
 		ResizeLight();
 		
-		_deltaTime += Time.deltaTime;	// Timer
+		_elapsedTime += Time.deltaTime;	// Timer
 	}
 	
 	public void EnterRestMode(float speed = 1f){
@@ -85,7 +85,7 @@ public class HaloPosition : MonoBehaviour {
 	public void ResizeLight(){
 		switch(actionOnLight){
 		  case SizeingLight.startDiminish:
-			_deltaTime = 0f;
+			_elapsedTime = 0f;
 			actionOnLight  = SizeingLight.loopDiminish;
 			
 			break;
@@ -94,7 +94,7 @@ public class HaloPosition : MonoBehaviour {
 			if(_myTransform.localScale.x > 0.1f){
 
 				float time = 3f;
-				float currentTimePassing = time - (_deltaTime*diminishingSpeed);
+				float currentTimePassing = time - (_elapsedTime*diminishingSpeed);
 				float scalingValue = currentTimePassing/time;
 
 				_myTransform.localScale = new Vector3((scalingValue*_startingScale),(scalingValue*_startingScale),1);
@@ -117,7 +117,7 @@ public class HaloPosition : MonoBehaviour {
 			ColliderDeath.collider.enabled = false;
 		break;
 		case SizeingLight.startBackToNormal:
-			_deltaTime = 0f;
+			_elapsedTime = 0f;
 			
 			_smr.enabled = true;
 			if(_colliderAlert != null){
@@ -135,7 +135,7 @@ public class HaloPosition : MonoBehaviour {
 			if(_myTransform.localScale.x < _startingScale){
 				
 				float recoveringTime = 0.5f;
-				float currentTimePassing2 = recoveringTime - (recoveringTime - _deltaTime);
+				float currentTimePassing2 = recoveringTime - (recoveringTime - _elapsedTime);
 				float scalingValue2 = currentTimePassing2/recoveringTime;
 				_myTransform.localScale = new Vector3((scalingValue2*_startingScale),(scalingValue2*_startingScale),1f);
 				if(_colliderAlert != null){
